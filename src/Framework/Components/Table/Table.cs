@@ -1,0 +1,58 @@
+using System.Collections.Generic;
+
+namespace FrameworkNs.TableNs
+{
+    public partial class Table<TItem>
+    {
+        private readonly List<TItem> items = new List<TItem>();
+        private readonly List<ITableIndex> tableIndices = new List<ITableIndex>();
+
+        protected ITableIndex<TKey> CreateTableIndex<TKey>(System.Func<TItem, TKey> keyGetter)
+        {
+            var tableIndex = new TableIndex<TKey>();
+            this.tableIndices.Add(tableIndex);
+            return tableIndex;
+        }
+
+        protected virtual void OnInit()
+        {
+
+        }
+
+        protected virtual void OnDispose()
+        {
+
+        }
+
+        public interface ITableIndex<TKey> : ITableIndex
+        {
+            TItem this[TKey index] { get; }
+            bool TryGet(TKey key, out TItem item);
+            TItem Get(TKey key);
+            Dictionary<TKey, TItem>.Enumerator GetEnumerator();
+        }
+
+        private sealed class TableIndex<TKey> : ITableIndex<TKey>
+        {
+            private readonly Dictionary<TKey, TItem> dict = new Dictionary<TKey, TItem>();
+
+            public TItem this[TKey index] => this.dict[index];
+
+            public bool TryGet(TKey key, out TItem item)
+            {
+                return this.dict.TryGetValue(key, out item);
+            }
+
+            public TItem Get(TKey key)
+            {
+                return this.dict.GetValueOrDefault(key);
+            }
+
+            public Dictionary<TKey, TItem>.Enumerator GetEnumerator()
+            {
+                return this.dict.GetEnumerator();
+            }
+
+        }
+    }
+}

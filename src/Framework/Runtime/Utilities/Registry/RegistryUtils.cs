@@ -1,0 +1,97 @@
+using System;
+using Microsoft.Win32;
+using UnityEngine;
+
+namespace FrameworkNs.UtilitiesNs
+{
+	/// <summary>
+	/// 注册表工具类
+	/// </summary> 
+	public class RegistryUtils
+	{
+		public static bool IsJudgeNode(string key)
+		{
+			RegistryKey reg = Registry.CurrentUser.OpenSubKey(key);
+			return reg != null;
+		}
+
+		public static bool IsJudgeNodeKey(string key, string prop)
+		{
+			RegistryKey reg = Registry.CurrentUser.OpenSubKey(key, true);
+			if (reg != null && reg.GetValue(prop) != null)
+			{
+				return true;
+			}
+
+			return false;
+		}
+
+		public static void DeleteNodeKey(string key, string prop)
+		{
+			RegistryKey reg = Registry.CurrentUser.OpenSubKey(key, true);
+			reg.DeleteValue(prop);
+			reg.Close();
+		}
+
+		public static void TryDeleteNodeKey(string key, string prop)
+		{
+			var reg = Registry.CurrentUser.OpenSubKey(key, true);
+			if (reg != null)
+			{
+				if (reg.GetValue(prop) != null)
+				{
+					reg.DeleteValue(prop);
+				}
+
+				reg.Close();
+			}
+		}
+
+		public static bool TryGetNodeKey <T>(string key, string prop, out T value)
+		{
+			var reg = Registry.CurrentUser.OpenSubKey(key, true);
+			if (reg != null)
+			{
+				var str = reg.GetValue(prop);
+				reg.Close();
+				if (str is T)
+				{
+					var _value = (T)str;
+					value = _value;
+					return true;
+				}
+
+				try
+				{
+					var object_value = Convert.ChangeType(str, typeof(T));
+					if (object_value is T)
+					{
+						var _value = (T)object_value;
+						value = _value;
+						return true;
+					}
+				}
+				catch (Exception e)
+				{
+					Debug.LogWarning(e);
+				}
+
+				value = default;
+				return false;
+			}
+
+			value = default;
+			return false;
+		}
+
+		public static void SetNodeKey <T>(string key, string prop, T value)
+		{
+			var reg = Registry.CurrentUser.OpenSubKey(key, true);
+			if (reg != null)
+			{
+				reg.SetValue(prop, value);
+				reg.Close();
+			}
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace FrameworkNs
+{
+public interface IHelpable
+{
+    public bool AllowHelp { get => true; }
+    
+    void Help();
+}
+}

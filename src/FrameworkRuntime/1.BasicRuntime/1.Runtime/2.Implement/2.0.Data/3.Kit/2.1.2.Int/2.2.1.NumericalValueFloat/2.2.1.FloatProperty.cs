@@ -1,0 +1,7 @@
+namespace FrameworkNs
+{
+    public abstract class FloatPropertyModifier : IPropertyModifier<float>
+    {
+        public abstract float ApplyModify(float value);
+    }
+}

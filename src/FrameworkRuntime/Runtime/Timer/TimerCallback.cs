@@ -1,0 +1,4 @@
+namespace FrameworkNs
+{
+    public delegate void TimerCallback(TimerEventArgs args);
+}

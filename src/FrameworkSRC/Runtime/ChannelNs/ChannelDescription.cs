@@ -1,0 +1,12 @@
+namespace FrameworkNs.ChannelNs
+{
+    public class ChannelDescription : IChannelDescription
+    {
+        public ChannelDescription(string name)
+        {
+            Name = name;
+        }
+
+        public string Name { get; }
+    }
+}

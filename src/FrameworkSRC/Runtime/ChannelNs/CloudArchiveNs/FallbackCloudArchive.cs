@@ -1,0 +1,7 @@
+namespace FrameworkNs.ChannelNs.CloudArchiveNs
+{
+    public class FallbackCloudArchive : ICloudArchiveChannelFunction
+    {
+        public bool IsSupported => false;
+    }
+}

@@ -1,0 +1,163 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using FrameworkNs.FileSystemNs;
+using UnityEngine;
+using System.Linq;
+
+namespace FrameworkNs.ArchiveNs
+{
+    public class FileArchiveDataRW : IArchiveDataRW
+    {
+        private IFileAccessorForPath archiveFileAccessor;
+
+        public FileArchiveDataRW(IFileAccessorForPath archiveFileAccessor)
+        {
+            this.archiveFileAccessor = archiveFileAccessor;
+        }
+
+        public IEnumerable<DataBlockGroup> ReadAllDataBlockGroup(IList<Type> preloadArchiveDataTypes)
+        {
+            string[] directories;
+            try
+            {
+                directories = archiveFileAccessor.EnumeratorDirectories("", "*.*", false).ToArray();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+                yield break;
+            }
+            if(directories.Length == 0)
+            {
+                yield break;
+            }
+            for (int i = 0; i < directories.Length; i++)
+            {
+                string directory = directories[i];
+                DataBlockGroup dataBlock = new DataBlockGroup(Path.GetFileName(directory));
+                PreloadArchiveDatas(directory, dataBlock, preloadArchiveDataTypes);
+                if (dataBlock.HasDataBlock())
+                {
+                    yield return dataBlock;
+                }
+            }
+        }
+
+        public void Read(DataBlockGroup dataBlockGroup)
+        {
+            dataBlockGroup.Clean();
+            string directory = dataBlockGroup.ArchiveUniqueName;
+            int startIndex = Path.GetFullPath(archiveFileAccessor.BasePath).Length + 1 + directory.Length + 1;
+            IEnumerable<string> files = archiveFileAccessor.EnumeratorFiles(directory, "*.*", true);
+            foreach (var file in files)
+            {
+                if (string.IsNullOrEmpty(file) || file[^1] == '\\' || file[^1] == '/')
+                {
+                    continue;
+                }
+                ArchiveDataType archiveDataType = ArchiveUtility.GetArchiveDataTypeByExtension(Path.GetExtension(file));
+                switch (archiveDataType)
+                {
+                    case ArchiveDataType.Unknown:
+                        continue;
+                }
+                string tmpFile = file[startIndex..];
+                string archiveDataIdentity = tmpFile[..tmpFile.LastIndexOf('.')].Replace('\\', '.');
+                string filePath = Path.Combine(directory, tmpFile);
+                byte[] byteArray;
+                try
+                {
+                    byteArray = archiveFileAccessor.LoadFileBytes(filePath);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                    continue;
+                }
+                if (byteArray == null || byteArray.Length == 0)
+                {
+                    continue;
+                }
+                dataBlockGroup.NewDataBlock(archiveDataIdentity, archiveDataType).SetDatas(byteArray);
+            }
+        }
+
+        public void Remove(DataBlockGroup dataBlockGroup)
+        {
+            archiveFileAccessor.DeleteDirectory(dataBlockGroup.ArchiveUniqueName);
+        }
+
+        private void PreloadArchiveDatas(string directory, DataBlockGroup dataBlockGroup, IList<Type> preloadArchiveDataTypes)
+        {
+            for (int i = 0; i < preloadArchiveDataTypes.Count; i++)
+            {
+                Type preloadArchiveDataType = preloadArchiveDataTypes[i];
+                if (preloadArchiveDataType == null || !typeof(IArchiveData).IsAssignableFrom(preloadArchiveDataType))
+                {
+                    continue;
+                }
+                ArchiveDataType archiveDataType = ArchiveUtility.GetArchiveDataTypeByType(preloadArchiveDataType);
+                List<string> archiveDataIdentities = ArchiveUtility.GetArchiveDataIdentity(preloadArchiveDataType);
+                for (int j = 0; j < archiveDataIdentities.Count; j++)
+                {
+                    string archiveDataIdentity = archiveDataIdentities[j];
+                    if (TryLoadDataBlock(directory, dataBlockGroup, archiveDataIdentity, archiveDataType))
+                    {
+                        break;
+                    }
+                }
+            }
+        }
+
+        private bool TryLoadDataBlock(string directory, DataBlockGroup dataBlockGroup, string archiveDataIdentity, ArchiveDataType archiveDataType)
+        {
+            if (dataBlockGroup.HasDataBlock(archiveDataIdentity))
+            {
+                return false;
+            }
+            string extension = ArchiveUtility.GetExtensionByArchiveDataType(archiveDataType);
+            string tmpFile = archiveDataIdentity.Replace('.', '\\') + extension;
+            byte[] byteArray;
+            try
+            {
+                byteArray = archiveFileAccessor.LoadFileBytes(Path.Combine(directory, tmpFile));
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+                return false;
+            }
+            if (byteArray == null || byteArray.Length == 0)
+            {
+                return false;
+            }
+            dataBlockGroup.NewDataBlock(archiveDataIdentity, archiveDataType).SetDatas(byteArray);
+            return true;
+        }
+
+        public void Write(DataBlockGroup dataBlockGroup)
+        {
+            List<DataBlock> dataBlocks = new List<DataBlock>();
+            dataBlockGroup.GetAllDataBlocks(dataBlocks);
+            foreach (var dataBlock in dataBlocks)
+            {
+                byte[] buffer = dataBlock.DataBytes;
+                if (buffer != null && buffer.Length > 0)
+                {
+                    try
+                    {
+                        string extension = ArchiveUtility.GetExtensionByArchiveDataType(dataBlock.ArchiveDataType);
+                        string tmpFile = dataBlock.ArchiveDataIdentity.Replace('.', '\\') + extension;
+                        string tmpFile0 = Path.Combine(dataBlockGroup.ArchiveUniqueName, tmpFile);
+                        archiveFileAccessor.WriteFile(tmpFile0, buffer);
+                    }
+                    catch (Exception e)
+                    {
+                        Debug.LogException(e);
+                    }
+                }
+            }
+        }
+    }
+}

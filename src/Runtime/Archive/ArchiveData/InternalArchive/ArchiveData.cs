@@ -1,0 +1,9 @@
+namespace FrameworkNs.ArchiveNs
+{
+    public class ArchiveData : IJsonObjectArchiveData
+    {
+        public ulong Version;
+        public bool IsEmpty { get; set; }
+        public string Text { get; set; }
+    }
+}

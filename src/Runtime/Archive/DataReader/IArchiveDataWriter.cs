@@ -1,0 +1,7 @@
+namespace FrameworkNs.ArchiveNs
+{
+    public interface IArchiveDataWriter
+    {
+        void Write(DataBlockGroup dataBlockGroup);
+    }
+}

@@ -1,0 +1,8 @@
+namespace FrameworkNs.ArchiveNs
+{
+    public interface IArchiveableModule
+    {
+        void OnLoadArchive(ArchiveContext archiveContext);
+        void OnSaveArchive(ArchiveContext archiveContext);
+    }
+}

@@ -1,0 +1,7 @@
+namespace FrameworkNs.ArchiveNs
+{
+    public interface IArchiveAfterLoadProcessModule
+    {
+        void OnAfterLoadArchive(ArchiveContext archiveContext);
+    }
+}

@@ -1,0 +1,7 @@
+namespace FrameworkNs.ArchiveNs
+{
+    public interface IArchiveAfterSaveProcessModule
+    {
+        void OnAfterSaveArchive(ArchiveContext archiveContext);
+    }
+}

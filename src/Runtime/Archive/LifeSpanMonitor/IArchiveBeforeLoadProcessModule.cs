@@ -1,0 +1,7 @@
+namespace FrameworkNs.ArchiveNs
+{
+    public interface IArchiveBeforeLoadProcessModule
+    {
+        void OnBeforeLoadArchive(ArchiveContext archiveContext);
+    }
+}

@@ -1,0 +1,7 @@
+namespace FrameworkNs.ArchiveNs
+{
+    public interface IArchiveBeforeSaveProcessModule
+    {
+        void OnBeforeSaveArchive(ArchiveContext archiveContext);
+    }
+}

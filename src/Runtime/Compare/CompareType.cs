@@ -1,0 +1,12 @@
+namespace FrameworkNs
+{
+    public enum CompareType
+    {
+        Equal,
+        Greater,
+        Less,
+        NotEqual,
+        GreaterEqual,
+        LessEqual
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace FrameworkNs.ConfigNs
+{
+    public interface IConfigLoader
+    {
+        void LoadAllConfig(Action<IConfig> onLoadConfigCallback, Action onLoadCompleted);
+    }
+}

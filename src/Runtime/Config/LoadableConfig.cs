@@ -1,0 +1,7 @@
+namespace FrameworkNs.ConfigNs
+{
+    public interface ILoadableConfig
+    {
+        void OnLoad();
+    }
+}

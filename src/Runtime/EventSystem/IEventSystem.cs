@@ -1,0 +1,9 @@
+using System;
+
+namespace FrameworkNs.EventNs
+{
+    internal interface ICallbackHandler
+    {
+        void RemoveCallback(Delegate callback);
+    }
+}

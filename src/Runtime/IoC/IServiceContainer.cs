@@ -1,0 +1,9 @@
+using System;
+
+namespace FrameworkNs.IoC
+{
+    public interface IServiceContainer
+    {
+        object GetService(Type serviceType);
+    }
+}

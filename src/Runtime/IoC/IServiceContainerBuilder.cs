@@ -1,0 +1,10 @@
+using System;
+
+namespace FrameworkNs.IoC
+{
+    public interface IServiceContainerBuilder
+    {
+        IServiceBuildContext Register(Type type);
+        IServiceContainer Builder();
+    }
+}

@@ -1,0 +1,9 @@
+namespace FrameworkNs.LogNs
+{
+    public interface ILoggerHandler
+    {
+        bool Enable { get; set; }
+
+        void Log(LogArgs logArgs);
+    }
+}

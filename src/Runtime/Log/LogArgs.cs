@@ -1,0 +1,12 @@
+namespace FrameworkNs.LogNs
+{
+    public enum LogLevel
+    {
+        Error,
+        Warn,
+        Info,
+        Verbose,
+        Debug,
+        Silly,
+    }
+}

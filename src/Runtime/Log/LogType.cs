@@ -1,0 +1,11 @@
+namespace FrameworkNs.LogNs
+{
+    public enum LogType
+    {
+        Log,
+        Warning,
+        Error,
+        Assert,
+        Exception,
+    }
+}

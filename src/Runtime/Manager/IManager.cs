@@ -1,0 +1,10 @@
+using System.Collections;
+
+namespace FrameworkNs.ManagerNs
+{
+    public interface IManager
+    {
+        IEnumerator InitAsync();
+        void Dispose();
+    }
+}

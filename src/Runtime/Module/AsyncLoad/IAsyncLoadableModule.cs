@@ -1,0 +1,9 @@
+using System.Collections;
+
+namespace FrameworkNs
+{
+    public interface IAsyncLoadableModule
+    {
+        IEnumerator OnAsyncLoad(AsyncLoadContext asyncLoadContext);
+    }
+}

@@ -1,0 +1,7 @@
+namespace FrameworkNs
+{
+    public interface IGetter
+    {
+        object GetObject();
+    }
+}

@@ -1,0 +1,8 @@
+namespace FrameworkNs
+{
+    public interface ILocker
+    {
+        void OnLock();
+        void OnUnlock();
+    }
+}

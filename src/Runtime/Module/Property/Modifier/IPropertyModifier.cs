@@ -1,0 +1,10 @@
+namespace FrameworkNs
+{
+    /// <summary>
+    /// 属性修改器
+    /// </summary>
+    public interface IPropertyModifier<TValue>
+    {
+        TValue ApplyModify(TValue value);
+    }
+}

@@ -1,0 +1,9 @@
+namespace FrameworkNs
+{
+    public interface IRequestCallback
+    {
+        void Succeed();
+        void Failed(string reason);
+        void Overdue();
+    }
+}

@@ -1,0 +1,7 @@
+namespace FrameworkNs
+{
+    public interface IResult<out TType, TResult> : IResult<TResult>
+    {
+        TType Type { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace FrameworkNs
+{
+    public interface ISearchFilterable
+    {
+        bool IsMatch(string searchString);
+    }
+}

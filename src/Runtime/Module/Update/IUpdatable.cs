@@ -1,0 +1,13 @@
+namespace FrameworkNs
+{
+    /// <summary>
+    /// 可更新
+    /// </summary>
+    public interface IUpdatable
+    {
+        /// <summary>
+        /// 更新
+        /// </summary>
+        void OnUpdate(float dt);
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace FrameworkNs.SequencedTaskNs
+{
+    public interface ISequencedTask
+    {
+        void Start(Action onCompleted);
+    }
+}

@@ -1,0 +1,8 @@
+namespace FrameworkNs
+{
+    public enum TimeMode
+    {
+        ScaleTime,
+        UnscaleTime,
+    }
+}

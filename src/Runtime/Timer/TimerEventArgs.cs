@@ -1,0 +1,8 @@
+namespace FrameworkNs
+{
+    public struct TimerEventArgs
+    {
+        public int Id;
+        public uint TriggerCount;
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace FrameworkNs.UINs
+{
+    public interface ICollectLocalizationTextElement
+    {
+        void CollectTextElement(Action<string, string> pushTextElement);
+    }
+}

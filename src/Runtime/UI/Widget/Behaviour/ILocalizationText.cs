@@ -1,0 +1,7 @@
+namespace FrameworkNs.UINs
+{
+    public interface ILocalizationText
+    {
+        void LanguageChanged();
+    }
+}

@@ -1,0 +1,54 @@
+using System;
+using Framework;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace FrameworkNs.UINs
+{
+    public class LocalizationText_UGUI : LocalizationText
+    {
+        [SerializeField]
+        private string key;
+        [SerializeField]
+        private string defaultValue;
+        [SerializeField]
+        private Text text;
+
+        public string Key => key;
+        public string DefaultValue => defaultValue;
+        public Text Text => text;
+        public void SetKey(string key,string defaultValue)
+        {
+            this.key = key;
+            this.defaultValue = defaultValue;
+        }
+        protected virtual void Awake()
+        {
+            if (text == null)
+            {
+                text = GetComponent<Text>();
+            }
+            if (text == null) return;
+
+            if (string.IsNullOrEmpty(key))
+            {
+                key = text.text;
+            }
+            else if(string.IsNullOrEmpty(defaultValue))
+            {
+                defaultValue = text.text;
+            }
+        }
+        protected override void OnLanguageChanged()
+        {
+            base.OnLanguageChanged();
+            if (text == null) return;
+            text.text = I18nMgr.GetText(key, defaultValue);
+        }
+        protected override void OnCollectTextElement(Action<string, string> pushTextElement)
+        {
+            base.OnCollectTextElement(pushTextElement);
+            pushTextElement(key, defaultValue);
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace FrameworkNs.VersionNs
+{
+    public interface IVersionHolder
+    {
+        ulong CompatibleVersion { get; }
+        ulong LatestVersion { get; }
+    }
+}
