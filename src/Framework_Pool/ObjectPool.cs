@@ -67,7 +67,7 @@ namespace FrameworkNs.PoolNs
             this.createMethod = createMethod;
         }
 
-        public ObjectPool(Func<T> createMethod, Action<T> takeMethod, Action<T> recycleMethod, Action<T> destoryMethod) : this(createMethod)
+        public ObjectPool(Func<T> createMethod, Action<T> takeMethod, Action<T> recycleMethod, Action<T> destoryMethod = null) : this(createMethod)
         {
             this.takeMethod = takeMethod;
             this.recycleMethod = recycleMethod;

@@ -7,7 +7,7 @@ using FrameworkNs.UtilitiesNs;
 using UnityEngine;
 
 namespace FrameworkNs {
-    [Service(isAutoInject: true, typeof(IModuleRepertory))]
+    [Service(isSingleton: true, typeof(IModuleRepertory))]
     internal class InternalModuleRepertory : IModuleRepertory {
         private static Dictionary<int, HashSet<Type>> sceneModuleDict = new Dictionary<int, HashSet<Type>>();
         private class Node {

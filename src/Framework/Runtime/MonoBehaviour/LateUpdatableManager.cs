@@ -1,16 +1,10 @@
 using System;
 using System.Collections.Generic;
-using FrameworkNs.LocalDataNs;
 using UnityEngine;
 using Object = System.Object;
 
 namespace FrameworkNs
 {
-    public interface ILateUpdatable
-    {
-        public void OnLateUpdate(float deltaTime);
-    }
-    
     public class LateUpdatableManager : Singleton<LateUpdatableManager>
     {
         private HashSet<ILateUpdatable> lateUpdatables = new();

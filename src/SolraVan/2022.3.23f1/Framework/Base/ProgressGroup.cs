@@ -6,7 +6,7 @@ namespace FrameworkNs
     public class ProgressGroup : IProgressValue
     {
         float progress = 1;
-        int totalWeight;
+        float totalWeight;
         List<Handle> handles = new List<Handle>();
         bool isDirty;
 
@@ -23,7 +23,7 @@ namespace FrameworkNs
         }
         void AddHandle(Handle handle)
         {
-            int weight = handle.Weight;
+            float weight = handle.Weight;
             totalWeight += weight;
             handles.Add(handle);
             SetDirty();
@@ -77,10 +77,10 @@ namespace FrameworkNs
         {
             float progress;
             string info;
-            int weight;
+            float weight;
             ProgressGroup progressGroup;
             public string Info => info;
-            public int Weight => weight;
+            public float Weight => weight;
             public float Progress => progress;
             public Handle(string info = "", float progress = 0)
             {
@@ -94,7 +94,7 @@ namespace FrameworkNs
                 SetGroup(progressGroup, weight);
             }
 
-            public void SetGroup(ProgressGroup progressGroup, int weight = 1)
+            public void SetGroup(ProgressGroup progressGroup, float weight = 1)
             {
                 this.progressGroup?.RemoveHandle(this);
                 weight = Math.Max(weight, 1);

@@ -9,7 +9,7 @@ namespace FrameworkNs.UINs
     [AddComponentMenu("UI/SButton", 30)]
     public class SButton : SComponent, IPointerClickHandler, ISubmitHandler
     {
-        [UnityEngine.Serializable]
+        [System.Serializable]
         public class ButtonClickedEvent : UnityEvent
         { }
 
@@ -107,7 +107,7 @@ namespace FrameworkNs.UINs
         {
             if (stateTransition != null)
             {
-                stateTransition.DoStateTransition(state, instant);
+                stateTransition.DoStateTransition((SSelectionState)state, instant);
                 if (stateTransition.BreakDefaultTransition)
                 {
                     return;

@@ -10,7 +10,7 @@ namespace FrameworkNs
         private IValueProxy<TValue> rawValueProxy;
 
         public IReadOnlyList<IPropertyModifier<TValue>> PropertyModifiers
-            { get => propertyModifiers ?? Array.Empty<IPropertyModifier<TValue>>(); }
+            { get => (IReadOnlyList<IPropertyModifier<TValue>>)propertyModifiers ?? Array.Empty<IPropertyModifier<TValue>>(); }
         
         public TValue RawValue
         {

@@ -29,7 +29,7 @@ public class CommonProperty<TValue> : IProperty<IPropertyModifier<TValue>, TValu
 
 
     public IReadOnlyList<IPropertyModifier<TValue>> PropertyModifiers
-        { get => propertyModifiers ?? Array.Empty<IPropertyModifier<TValue>>(); }
+        { get => (IReadOnlyList<IPropertyModifier<TValue>>)propertyModifiers ?? Array.Empty<IPropertyModifier<TValue>>(); }
     
     public TValue RawValue
     {

@@ -1,0 +1,9 @@
+namespace FrameworkNs.TableNs
+{
+    public partial class Table<TItem>
+    {
+        public interface ITableIndex
+        {
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace FrameworkNs
+{
+    public interface ITextGetter : IGetter<string>
+    {
+    }
+}

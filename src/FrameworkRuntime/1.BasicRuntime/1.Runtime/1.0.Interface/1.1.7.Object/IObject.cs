@@ -1,0 +1,9 @@
+namespace FrameworkNs
+{
+    /// <summary>
+    /// 由ObjectManager管理的对象
+    /// </summary>
+    public interface IObject
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace FrameworkNs.EventNs
+{
+    /// <summary>
+    /// 事件参数
+    /// </summary>
+    public interface IEventArgs
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace FrameworkNs.EventNs
+{
+    /// <summary>
+    /// 事件的监听者
+    /// </summary>
+    public interface IEventListener
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace FrameworkNs.ArchiveNs
+{
+    public interface IArchiveDataRW : IArchiveDataReader, IArchiveDataWriter
+    {
+    }
+}

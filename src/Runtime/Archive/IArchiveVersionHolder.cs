@@ -1,0 +1,8 @@
+using FrameworkNs.VersionNs;
+
+namespace FrameworkNs.ArchiveNs
+{
+    public interface IArchiveVersionHolder : IVersionHolder
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace FrameworkNs.ChannelNs.CloudArchiveNs
+{
+    public interface ICloudArchiveChannelFunction : IChannelFunction
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace FrameworkNs.ChannelNs
+{
+    public interface IChannelFactory : IFactory<IChannel>
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace FrameworkNs.ConfigNs
+{
+    /// <summary>
+    /// 配置
+    /// </summary>
+    public interface IConfig
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace FrameworkNs.FileSystemNs
+{
+    public interface IFileSystemFactory : IFactory<IFileSystem>
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace FrameworkNs
+{
+    /// <summary>
+    /// 模块
+    /// </summary>
+    public interface IModule
+    {
+    }
+}

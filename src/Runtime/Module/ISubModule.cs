@@ -1,0 +1,9 @@
+namespace FrameworkNs
+{
+    /// <summary>
+    /// 子模块
+    /// </summary>
+    public interface ISubModule
+    {
+    }
+}

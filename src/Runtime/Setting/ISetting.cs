@@ -1,0 +1,9 @@
+namespace FrameworkNs.SettingNs
+{
+    /// <summary>
+    /// 设置
+    /// </summary>
+    public interface ISetting
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace FrameworkNs
+{
+    /// <summary>
+    /// 单例
+    /// </summary>
+    public interface ISingleton
+    {
+    }
+}

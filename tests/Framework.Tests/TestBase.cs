@@ -1,0 +1,94 @@
+using System;
+using System.Collections;
+using System.IO;
+using FrameworkNs;
+using FrameworkNs.IoC;
+using UnityEngine;
+using UnityEngine.Events;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Framework.Tests
+{
+    /// <summary>
+    /// Each test starts on a fresh engine stand-in (no objects, frame 0) and its own persistent data folder.
+    /// </summary>
+    public abstract class TestBase : IDisposable
+    {
+        protected readonly string TempDir;
+
+        protected TestBase()
+        {
+            PlayerLoop.Reset();
+            TempDir = Path.Combine(Path.GetTempPath(), "framework-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(TempDir);
+            Application.persistentDataPath = TempDir;
+        }
+
+        public virtual void Dispose()
+        {
+            FrameworkNs.Framework.Dispose();
+            PlayerLoop.Reset();
+            try
+            {
+                Directory.Delete(TempDir, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Starts the framework as the host does: RuntimeSetup's OnSetup calls InitServiceContainer and Init.
+        /// </summary>
+        protected static RuntimeSetup StartFramework(Action<IServiceContainerBuilder> onBuild = null)
+        {
+            var go = new GameObject("RuntimeSetup");
+            go.SetActive(false);
+            var setup = go.AddComponent<RuntimeSetup>();
+            setup.OnSetup = new UnityEvent();
+            setup.OnSetup.AddListener(() =>
+            {
+                FrameworkNs.Framework.InitServiceContainer(onBuild);
+                FrameworkNs.Framework.Init();
+            });
+            go.SetActive(true);
+            return setup;
+        }
+
+        protected static void RunFrames(int count)
+        {
+            for (var i = 0; i < count; i++)
+            {
+                PlayerLoop.RunFrame();
+            }
+        }
+
+        /// <summary>
+        /// Runs a routine as a coroutine on the player loop until it ends.
+        /// </summary>
+        protected static void RunCoroutine(IEnumerator routine, int maxFrames = 1000)
+        {
+            var done = false;
+            var host = new GameObject("CoroutineHost").AddComponent<CoroutineHost>();
+            host.StartCoroutine(Wrap(routine, () => done = true));
+            for (var i = 0; !done && i < maxFrames; i++)
+            {
+                PlayerLoop.RunFrame();
+            }
+
+            Assert.True(done, "the coroutine did not end");
+        }
+
+        private static IEnumerator Wrap(IEnumerator routine, Action onDone)
+        {
+            yield return routine;
+            onDone();
+        }
+
+        private class CoroutineHost : MonoBehaviour
+        {
+        }
+    }
+}
