@@ -20,7 +20,7 @@ namespace Framework.Tests
 
         protected TestBase()
         {
-            PlayerLoop.Reset();
+            ResetEngine();
             TempDir = Path.Combine(Path.GetTempPath(), "framework-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(TempDir);
             Application.persistentDataPath = TempDir;
@@ -29,7 +29,7 @@ namespace Framework.Tests
         public virtual void Dispose()
         {
             FrameworkNs.Framework.Dispose();
-            PlayerLoop.Reset();
+            ResetEngine();
             try
             {
                 Directory.Delete(TempDir, true);
@@ -37,6 +37,19 @@ namespace Framework.Tests
             catch (IOException)
             {
             }
+        }
+
+        /// <summary>
+        /// The framework's frame services are static singletons that hold engine objects: drop them with the objects.
+        /// </summary>
+        private static void ResetEngine()
+        {
+            UpdatableManager.RemoveInstance();
+            LateUpdatableManager.RemoveInstance();
+            FixedUpdatableManager.RemoveInstance();
+            TimerManager.RemoveInstance();
+            CoroutineManager.RemoveInstance();
+            PlayerLoop.Reset();
         }
 
         /// <summary>
