@@ -47,6 +47,7 @@ namespace Host
             yield return Framework.ConfigMgr.InitAsync();
             yield return Framework.DistributeChannel.InitAsync();
             Framework.I18nMgr.Init(new FrameworkNs.LocalizationNs.Language(CultureInfo.CurrentUICulture.Name));
+            Framework.I18nMgr.SetLanguage(Framework.I18nMgr.GetAvailableLanguage());
             yield return Framework.ModuleMgr.LoadModulesAsync(0, progress => Console.WriteLine($"Loading modules: {progress:P0}"));
             Framework.ModuleMgr.StartModules();
             onDone();

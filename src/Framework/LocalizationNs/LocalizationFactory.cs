@@ -282,6 +282,7 @@ namespace FrameworkNs.LocalizationNs
             foreach (var (_,languageInfo) in languageInfos)
             {
                 if(languageInfo.Progress <= 0.05f)continue;
+                languageInfo.IniFile ??= globalLanguageSettingIni ?? new IniFile();
                 if (internalSupportedLanguageInfos.TryGetValue(languageInfo.Language, out var oldInfo))
                 {
                     if(oldInfo == languageInfo) continue;

@@ -288,8 +288,8 @@ namespace FrameworkNs.LocalizationNs
                 else
                 {
                     this.localizationFactory.Fallback?.TryGetText(stringUsageHistory.Current, ref text);
-                    text = string.IsNullOrEmpty(text) ? text : string.Format(text, args);
                 }
+                text = string.IsNullOrEmpty(text) ? text : string.Format(text, args);
                 return text;
             }
             catch (Exception e)
@@ -339,7 +339,7 @@ namespace FrameworkNs.LocalizationNs
 
                 if (args == null || args.Length == 0)
                 {
-                    return text;
+                    return TextPostProcess(text);
                 }
                 text = string.Format(text, args);
                 return TextPostProcess(text);
