@@ -22,13 +22,14 @@ namespace FrameworkNs.AssetNs
 
         public AssetAsyncOperate<T> LoadAsync<T>(string path) where T : UnityEngine.Object
         {
+            var resourcesPath = path;
             var index = path.LastIndexOf('.');
             if (index >= 0)
             {
-                path = path[..index];
+                resourcesPath = path[..index];
             }
             
-            return new UnityResourcesAsyncOperate<T>(path);
+            return new UnityResourcesAsyncOperate<T>(path, resourcesPath);
         }
         
         public void Unload(UnityEngine.Object asset)
@@ -40,9 +41,9 @@ namespace FrameworkNs.AssetNs
         {
             private ResourceRequest resourceRequest;
 
-            public UnityResourcesAsyncOperate(string path) : base(path)
+            public UnityResourcesAsyncOperate(string path, string resourcesPath) : base(path)
             {
-                resourceRequest = Resources.LoadAsync<T>(path);
+                resourceRequest = Resources.LoadAsync<T>(resourcesPath);
                 resourceRequest.completed += OnLoadResCompleted;
             }
         }
