@@ -118,7 +118,7 @@ namespace FrameworkNs.EventNs
                 info.MaxIndex = GetEventMaxValue(type);
                 try
                 {
-                    usedAmount = checked(info.MaxIndex + usedAmount);
+                    usedAmount = checked(info.MaxIndex + usedAmount + 1);
                 }
                 catch
                 {

@@ -96,7 +96,7 @@ namespace FrameworkNs.SettingNs
 
             this.modifyValue = modifyValue;
 
-            this.isModify = true;
+            this.SetModifyState(true);
             this.InvokeModifyValueChanged();
         }
 
@@ -147,13 +147,13 @@ namespace FrameworkNs.SettingNs
         public void Revert()
         {
             this.SetModifyValue(this.rawValue);
-            this.isModify = false;
+            this.SetModifyState(false);
         }
 
         public void Apply()
         {
             this.SetRawValue(this.modifyValue);
-            this.isModify = false;
+            this.SetModifyState(false);
         }
 
         public void Reset()
