@@ -31,6 +31,7 @@ namespace FrameworkNs.ArchiveNs
 
         internal void ClearDetailDatas()
         {
+            dataBlockGroup.SaveDataToBlock();
             dataBlockGroup.RemoveAllDataBlockByData(d => d is not IArchiveInfoData);
             dataBlockGroup.ClearArchiveDatas();
         }
