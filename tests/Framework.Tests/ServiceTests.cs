@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using FrameworkNs.ChannelNs;
 using FrameworkNs.ConfigNs;
 using FrameworkNs.EventNs;
@@ -74,9 +73,6 @@ namespace Framework.Tests
         [Fact]
         public void SettingsAreMadeFromDefaultsSavedAndReloaded()
         {
-            // The loader keeps the persistentDataPath of the process's first start (Unity's never changes).
-            var localFolder = (string)typeof(InternalSettingLoader)
-                .GetField("localSettingsFolder", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             var workingDirectory = Directory.GetCurrentDirectory();
             Directory.CreateDirectory(Path.Combine(TempDir, "game"));
             Directory.SetCurrentDirectory(Path.Combine(TempDir, "game"));
@@ -93,7 +89,7 @@ namespace Framework.Tests
                 audio.Volume = 0.8f;
                 settings.SaveSetting(audio);
                 settings.SaveSetting(new CloudSetting { Slot = 3 });
-                Assert.True(File.Exists(localFolder + "Audio.json"));
+                Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Settings", "Audio.json")));
                 Assert.True(File.Exists(Path.Combine(TempDir, "game", "Settings", "Cloud.json")));
 
                 audio.Volume = 0.1f;
@@ -108,7 +104,6 @@ namespace Framework.Tests
             finally
             {
                 Directory.SetCurrentDirectory(workingDirectory);
-                File.Delete(localFolder + "Audio.json");
             }
         }
 

@@ -16,6 +16,12 @@ namespace Framework.Tests
     /// </summary>
     public abstract class TestBase : IDisposable
     {
+        /// <summary>
+        /// Unity's persistentDataPath never changes while the game runs (the setting loader keeps it): one folder
+        /// for the whole run, emptied for each test.
+        /// </summary>
+        private static readonly string PersistentDataPath = Path.Combine(Path.GetTempPath(), "framework-tests", "persistent-" + Environment.ProcessId);
+
         protected readonly string TempDir;
 
         protected TestBase()
@@ -23,7 +29,13 @@ namespace Framework.Tests
             ResetEngine();
             TempDir = Path.Combine(Path.GetTempPath(), "framework-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(TempDir);
-            Application.persistentDataPath = TempDir;
+            if (Directory.Exists(PersistentDataPath))
+            {
+                Directory.Delete(PersistentDataPath, true);
+            }
+
+            Directory.CreateDirectory(PersistentDataPath);
+            Application.persistentDataPath = PersistentDataPath;
         }
 
         public virtual void Dispose()
