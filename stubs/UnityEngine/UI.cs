@@ -965,6 +965,20 @@ namespace UnityEngine.UI
             set => m_Colors = value;
         }
 
+        public bool interactable
+        {
+            get => m_Interactable;
+            set
+            {
+                if (m_Interactable == value)
+                {
+                    return;
+                }
+                m_Interactable = value;
+                DoStateTransition(currentSelectionState, false);
+            }
+        }
+
         protected SelectionState currentSelectionState
         {
             get
