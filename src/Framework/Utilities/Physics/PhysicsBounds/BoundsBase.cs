@@ -23,11 +23,11 @@ namespace FrameworkNs.UtilitiesNs
         {
             var localPosition = transform.InverseTransformPoint(position);
             localPosition -= Offset;
-            if (localPosition.x > Size.x || localPosition.x < Size.x)
+            if (localPosition.x > Size.x * 0.5f || localPosition.x < -Size.x * 0.5f)
                 return true;
-            if (localPosition.y > Size.y || localPosition.y < Size.y)
+            if (localPosition.y > Size.y * 0.5f || localPosition.y < -Size.y * 0.5f)
                 return true;
-            if (localPosition.z > Size.z || localPosition.z < Size.z)
+            if (localPosition.z > Size.z * 0.5f || localPosition.z < -Size.z * 0.5f)
                 return true;
             return false;
         }

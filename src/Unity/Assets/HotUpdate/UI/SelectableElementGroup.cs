@@ -30,7 +30,7 @@ namespace FrameworkNs.UINs
                 }
                 else
                 {
-                    selectableElements[i].UpdateState(!v);
+                    selectableElements[i].UpdateState(false);
                 }
             }
         }
