@@ -72,12 +72,15 @@ namespace FrameworkNs.RedPointNs
             
             redPointHolder.Childs.Clear();
             if(recycleSelf)
+            {
+                this.redPointHolders.Remove(redPointHolder.FullName);
                 this.redPointHolderPool.Recycle(redPointHolder);
+            }
         }
 
         private void BubbleRemoveHolder(RedPointHolder redPointHolder)
         {
-            if(redPointHolder.IsEmptyRecursion)
+            if(redPointHolder.Parent == null || !redPointHolder.IsEmptyRecursion)
                 return;
             
             string name = redPointHolder.Name;
@@ -85,6 +88,7 @@ namespace FrameworkNs.RedPointNs
             if(redPointHolder.Childs.Count > 0)
                 this.RecursionRemoveHolder(redPointHolder, false);
             
+            this.redPointHolders.Remove(redPointHolder.FullName);
             this.redPointHolderPool.Recycle(redPointHolder);
 
             if (redPointHolder.Parent == null)
@@ -134,7 +138,12 @@ namespace FrameworkNs.RedPointNs
             if (fullNames == null)
                 return null;
             
-            RedPointHolderGroup group = null;
+            if (this.redPointHolderGroups.TryGetValue(fullNames, out var group))
+            {
+                group.OnPointChanged += onPointChanged;
+                return group;
+            }
+
             for (int i = 0; i < fullNames.Count; i++)
             {
                 string fullName = fullNames[i];
@@ -153,6 +162,7 @@ namespace FrameworkNs.RedPointNs
             if (group == null)
                 return null;
 
+            this.redPointHolderGroups[fullNames] = group;
             group.OnPointChanged += onPointChanged;;
             return group;
         }
@@ -345,7 +355,7 @@ namespace FrameworkNs.RedPointNs
                 return false;
             
             this.BubbleInvokePointChanged(redPointHolder);
-            if(this.removeEmptyHolder && !redPointHolder.IsEmptyRecursion)
+            if(this.removeEmptyHolder && redPointHolder.IsEmptyRecursion)
                 this.RemoveHolder(redPointHolder);
             
             return true;
@@ -366,7 +376,7 @@ namespace FrameworkNs.RedPointNs
                 return false;
             
             this.BubbleInvokePointChanged(redPointHolder);
-            if(this.removeEmptyHolder && !redPointHolder.IsEmptyRecursion)
+            if(this.removeEmptyHolder && redPointHolder.IsEmptyRecursion)
                 this.RemoveHolder(redPointHolder);
             
             return true;
@@ -383,10 +393,8 @@ namespace FrameworkNs.RedPointNs
             if (!redPointHolder.ClearAllRedPoint())
                 return false;
             
-            redPointHolder.InvokePointChanged();
-            
             this.BubbleInvokePointChanged(redPointHolder);
-            if(this.removeEmptyHolder && !redPointHolder.IsEmptyRecursion)
+            if(this.removeEmptyHolder && redPointHolder.IsEmptyRecursion)
                 this.RemoveHolder(redPointHolder);
             
             return true;
@@ -404,7 +412,7 @@ namespace FrameworkNs.RedPointNs
                 return false;
             
             this.BubbleInvokePointChanged(redPointHolder);
-            if(this.removeEmptyHolder && !redPointHolder.IsEmptyRecursion)
+            if(this.removeEmptyHolder && redPointHolder.IsEmptyRecursion)
                 this.RemoveHolder(redPointHolder);
             
             return true;
