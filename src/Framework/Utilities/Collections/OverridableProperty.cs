@@ -144,7 +144,7 @@ namespace FrameworkNs.UtilitiesNs
 			items.Clear();
 			if (Equals(rawValue, item.Value))
 				return false;
-			OnValueChanged?.Invoke(item.Value);
+			OnValueChanged?.Invoke(rawValue);
 			return true;
 		}
 

@@ -63,7 +63,7 @@ public sealed class ReflectionPropertyAccessor<T> : IPropertyAccessor<T>
 
         if (propertyInfo.CanRead)
         {
-            var getMethods = propertyInfo.GetGetMethod();
+            var getMethods = propertyInfo.GetGetMethod(true);
             if (getMethods != null)
             {
                 try
@@ -79,7 +79,7 @@ public sealed class ReflectionPropertyAccessor<T> : IPropertyAccessor<T>
 
         if (propertyInfo.CanWrite)
         {
-            var setMethods = propertyInfo.GetSetMethod();
+            var setMethods = propertyInfo.GetSetMethod(true);
             if (setMethods != null)
             {
                 try

@@ -72,6 +72,7 @@ namespace FrameworkNs
 
             public void Dispose()
             {
+                if (collection == null) return;
 #pragma warning disable 
                 PoolNs.CollectionPool.Recycle(collection);
 #pragma warning restore
@@ -100,6 +101,7 @@ namespace FrameworkNs
 
             public void Dispose()
             {
+                if (collection == null) return;
 #pragma warning disable 
                 PoolNs.CollectionPool.Recycle(collection);
 #pragma warning restore

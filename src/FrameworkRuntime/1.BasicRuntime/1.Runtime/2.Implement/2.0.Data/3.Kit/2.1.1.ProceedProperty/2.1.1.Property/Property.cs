@@ -51,7 +51,7 @@ namespace FrameworkNs
         public TValue BufferdValue { get; private set; }
 
         public IValueProxy<TValue> RawValueProxy
-            { get => rawValueProxy; set => rawValueProxy = value; }
+            { get => rawValueProxy; set { rawValueProxy = value; UpdateBufferedValue(); } }
         
         
         public TValue GetModifiedValue(TValue rawValue, IReadOnlyList<IPropertyModifier<TValue>> exPropertyModifiers)
