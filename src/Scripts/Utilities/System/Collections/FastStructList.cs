@@ -30,6 +30,13 @@ namespace FrameworkNs.UtilitiesNs
 
       public void Add(T value)
       {
+         if (count >= capacity)
+         {
+            capacity = capacity > 0 ? capacity * 2 : 4;
+            System.Array.Resize(ref array, capacity);
+         }
+
+         array[count++] = value;
       }
 
       public void Set(int index, T value)
