@@ -9,9 +9,16 @@ namespace FrameworkNs.TableNs
 
         protected ITableIndex<TKey> CreateTableIndex<TKey>(System.Func<TItem, TKey> keyGetter)
         {
-            var tableIndex = new TableIndex<TKey>();
+            var tableIndex = new TableIndex<TKey>(this.items, keyGetter);
             this.tableIndices.Add(tableIndex);
             return tableIndex;
+        }
+
+        protected void Init(IList<TItem> items)
+        {
+            this.items.Clear();
+            this.items.AddRange(items);
+            this.OnInit();
         }
 
         protected virtual void OnInit()
@@ -35,6 +42,14 @@ namespace FrameworkNs.TableNs
         private sealed class TableIndex<TKey> : ITableIndex<TKey>
         {
             private readonly Dictionary<TKey, TItem> dict = new Dictionary<TKey, TItem>();
+
+            public TableIndex(List<TItem> items, System.Func<TItem, TKey> keyGetter)
+            {
+                foreach (var item in items)
+                {
+                    this.dict[keyGetter(item)] = item;
+                }
+            }
 
             public TItem this[TKey index] => this.dict[index];
 
