@@ -547,8 +547,11 @@ namespace FrameworkNs
             moduleRepertory.SortModules(loadingModules.Select(tmp => tmp.ModuleType),
                 (type, priority) => { modulePriority[type] = priority; });
 
-            loadingModules.Sort((m1, m2) =>
-                Comparer<int>.Default.Compare(modulePriority[m1.ModuleType], modulePriority[m2.ModuleType]));
+            if (modulePriority.Count > 0)
+            {
+                loadingModules.Sort((m1, m2) =>
+                    Comparer<int>.Default.Compare(modulePriority[m1.ModuleType], modulePriority[m2.ModuleType]));
+            }
 
             #endregion
         }
