@@ -59,16 +59,11 @@ namespace FrameworkNs
             {
                 this.Enumerator = enumerator;
             }
-            protected override object Current => Enumerator.Current;
             protected override void Update()
             {
                 base.Update();
 
-                if (Enumerator != null)
-                {
-                    isDone = !Enumerator.MoveNext();
-                }
-                else
+                if (Enumerator == null)
                 {
                     isDone = true;
                 }
