@@ -213,7 +213,7 @@ namespace Framework.Tests
             RunCoroutine(Fw.ModuleMgr.LoadModulesAsync(ThrowScene, null));
             SaveModule.Log.Clear();
 
-            var errors = CaptureErrors(() => Fw.ModuleMgr.SaveModuleArchive(
+            var errors = CaptureLog(() => Fw.ModuleMgr.SaveModuleArchive(
                 Fw.ArchiveMgr.CreateNewArchive("Hero"), new HashSet<Type> { typeof(ThrowingModule) }));
 
             Assert.Equal(new[] { "thrower-after-save" }, SaveModule.Log);
@@ -243,7 +243,7 @@ namespace Framework.Tests
             Assert.Equal(new[] { "ProgressV2", "OldProgress" }, ArchiveUtility.GetArchiveDataIdentity(typeof(ProgressV2)));
             Assert.Equal(new[] { "Notes" }, ArchiveUtility.GetArchiveDataIdentity(typeof(Notes)));
             ArchiveUtility.GetArchiveDataIdentity(typeof(ClashA));
-            Assert.Contains("conflict", CaptureErrors(() => ArchiveUtility.GetArchiveDataIdentity(typeof(ClashB))));
+            Assert.Contains("conflict", CaptureLog(() => ArchiveUtility.GetArchiveDataIdentity(typeof(ClashB))));
 
             Assert.Equal("Hero", ArchiveUtility.GetDisplayName("Hero"));
             var autoName = ArchiveUtility.CreateAutoSaveName("Hero", new DateTime(2024, 1, 2, 3, 4, 5).Ticks);
@@ -262,7 +262,7 @@ namespace Framework.Tests
             var progress = new Progress { Level = 3 };
             progress.SaveAndRead();
             Assert.Equal(3, progress.Level);
-            Assert.Contains("ArgumentNullException", CaptureErrors(() => new Notes().SaveAndRead()));
+            Assert.Contains("ArgumentNullException", CaptureLog(() => new Notes().SaveAndRead()));
         }
 
         [Fact]
@@ -361,22 +361,6 @@ namespace Framework.Tests
                 mgr.SetLoadedArchive(current);
             }
             return archive;
-        }
-
-        private static string CaptureErrors(Action action)
-        {
-            var previous = Console.Error;
-            var writer = new StringWriter();
-            Console.SetError(writer);
-            try
-            {
-                action();
-            }
-            finally
-            {
-                Console.SetError(previous);
-            }
-            return writer.ToString();
         }
 
         [Serializable]

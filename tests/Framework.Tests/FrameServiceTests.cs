@@ -41,7 +41,7 @@ namespace Framework.Tests
             UpdatableManager.Instance.Register(first);
             UpdatableManager.Instance.Register(new Ticker(log, "second"));
 
-            var output = ModuleTests.CaptureLog(() => RunFrames(1));
+            var output = CaptureLog(() => RunFrames(1));
             first.OnTick = () => UpdatableManager.Instance.Unregister(first);
             RunFrames(2);
 
@@ -84,7 +84,7 @@ namespace Framework.Tests
             timers.AddNextFrameCall(() => log.Add("scene frame call"), TimerScope.Scene);
             timers.AddSampleTimer(0.25f, -1, () => log.Add("scene"), TimerScope.Scene);
 
-            var output = ModuleTests.CaptureLog(() => RunFrames(1));
+            var output = CaptureLog(() => RunFrames(1));
             Assert.Contains("timer failed", output);
             Assert.False(timers.RemoveTimer(once));
             Assert.True(timers.RemoveTimer(forever));
@@ -185,7 +185,7 @@ namespace Framework.Tests
             Assert.Same(behaviour, GameBehaviour.Instance);
             Assert.Equal("[Singleton]", behaviour.transform.parent.name);
             Assert.True(behaviour.Created);
-            var output = ModuleTests.CaptureLog(() => new GameObject("Second").AddComponent<GameBehaviour>());
+            var output = CaptureLog(() => new GameObject("Second").AddComponent<GameBehaviour>());
             Assert.Contains("有重复实例被创建-GameBehaviour", output);
             Assert.Same(behaviour, GameBehaviour.Instance);
             GameBehaviour.RemoveInstance();

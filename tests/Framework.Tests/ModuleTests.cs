@@ -27,23 +27,6 @@ namespace Framework.Tests
         /// <summary>
         /// Runs an action and returns what the engine's Debug wrote meanwhile.
         /// </summary>
-        internal static string CaptureLog(Action action)
-        {
-            var previous = Console.Error;
-            var writer = new StringWriter();
-            Console.SetError(writer);
-            try
-            {
-                action();
-            }
-            finally
-            {
-                Console.SetError(previous);
-            }
-
-            return writer.ToString();
-        }
-
         [Fact]
         public void ModulesOfASceneAreCreatedLoadedTickedAndDisposed()
         {

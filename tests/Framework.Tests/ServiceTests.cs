@@ -16,23 +16,6 @@ namespace Framework.Tests
 {
     public class ServiceTests : TestBase, IEventListener, IEventSender
     {
-        private static string CaptureLog(Action action)
-        {
-            var previous = Console.Error;
-            var writer = new StringWriter();
-            Console.SetError(writer);
-            try
-            {
-                action();
-            }
-            finally
-            {
-                Console.SetError(previous);
-            }
-
-            return writer.ToString();
-        }
-
         [Fact]
         public void ConfigMgrTakesEveryConfigTheRegisteredLoaderHandsOver()
         {

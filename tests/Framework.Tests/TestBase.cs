@@ -106,6 +106,26 @@ namespace Framework.Tests
             Assert.True(done, "the coroutine did not end");
         }
 
+        /// <summary>
+        /// What the engine's Debug writes (to the console's error stream) while the action runs.
+        /// </summary>
+        protected static string CaptureLog(Action action)
+        {
+            var previous = Console.Error;
+            var writer = new StringWriter();
+            Console.SetError(writer);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Console.SetError(previous);
+            }
+
+            return writer.ToString();
+        }
+
         private static IEnumerator Wrap(IEnumerator routine, Action onDone)
         {
             yield return routine;
