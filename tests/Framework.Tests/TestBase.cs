@@ -45,6 +45,7 @@ namespace Framework.Tests
             try
             {
                 Directory.Delete(TempDir, true);
+                Directory.Delete(PersistentDataPath, true);
             }
             catch (IOException)
             {
