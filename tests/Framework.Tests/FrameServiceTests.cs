@@ -94,6 +94,9 @@ namespace Framework.Tests
             timers.AddNextFrameCall(() => log.Add("scene frame call 2"), TimerScope.Scene);
             Assert.Equal(3, timers.RemoveTimerByScope(TimerScope.Scene));
             Assert.Equal(-1, timers.AddTimer(1f, 1, null));
+            Assert.True(timers.RemoveTimer(timers.AddDelayFrameCall(2, () => log.Add("frame call"))));
+            var endFrameCall = timers.AddEndFrameCall(() => log.Add("end frame call"));
+            Assert.True(timers.TryRemoveTimer(ref endFrameCall));
             log.Clear();
             RunFrames(2);
 

@@ -51,6 +51,7 @@ namespace FrameworkNs
             timer.TriggerFrame = 0;
             timer.Callback = callback;
             endFrameTimer.Add(timer);
+            timerIds.Add(timerId);
             
             if (endFrameCallCoroutine == null)
                 endFrameCallCoroutine = mono.StartCoroutine(EndFrameCall());
@@ -82,6 +83,7 @@ namespace FrameworkNs
             timer.TriggerFrame = frameCount;
             timer.Callback = callback;
             frameTimer.Add(timer);
+            timerIds.Add(timerId);
             return timerId;
         }
 
