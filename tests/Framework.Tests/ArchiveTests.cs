@@ -120,6 +120,7 @@ namespace Framework.Tests
             Assert.Equal(1, ReadSlot(mgr, "Copy").GetData<Progress>().Level);
 
             archive.GetData<Progress>().Level = 2;
+            archive.GetData<Notes>().Text = "map";
             mgr.SaveAsArchive(archive, "Hero");
             Assert.Same(heroInfo, archive.Info);
             Assert.Equal(2, mgr.ArchiveInfos.Count);
@@ -147,6 +148,11 @@ namespace Framework.Tests
             mgr.DeleteArchive(null);
             Assert.False(Directory.Exists(Path.Combine(ArchiveDir, autoInfo.FullName)));
             Assert.Equal(new[] { "Copy", "Hero" }, mgr.ArchiveInfos.Select(i => i.FullName).OrderBy(n => n));
+
+            var hero = Load(mgr, "Hero");
+            Assert.Equal(2, hero.GetData<Progress>().Level);
+            mgr.SaveAsArchive(hero, "Unread");
+            Assert.Equal("map", ReadSlot(mgr, "Unread").GetData<Notes>().Text);
         }
 
         [Fact]

@@ -145,6 +145,10 @@ namespace FrameworkNs.ArchiveNs
         public void CopyTo(DataBlockGroup dataBlockGroup)
         {
             dataBlockGroup.Clean();
+            foreach (var (archiveDataIdentity, dataBlock) in dataBlockDict)
+            {
+                dataBlockGroup.NewDataBlock(archiveDataIdentity, dataBlock.ArchiveDataType).SetDatas(dataBlock.DataBytes);
+            }
             SaveDataToBlock(dataBlockGroup.dataBlockDict);
         }
 
