@@ -87,7 +87,7 @@ namespace Framework.Tests
             i18n.Init(new Language("es-MX"));
             Assert.Equal(new Language("en"), i18n.GetAvailableLanguage());
             Application.systemLanguage = SystemLanguage.Korean;
-            Assert.Equal(new Language("zh-Hans"), i18n.GetAvailableLanguage());
+            Assert.Equal(new Language("en"), i18n.GetAvailableLanguage());
 
             Assert.True(i18n.TryGetSupportedSystemLanguage(DefineLanguage.SChinese, out var zh));
             Assert.Equal("zh-Hans", zh.Name);

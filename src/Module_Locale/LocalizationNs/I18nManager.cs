@@ -105,8 +105,7 @@ namespace FrameworkNs.LocalizationNs
             };
             foreach (var name in defaultLanguageNames)
             {
-                var l = new Language(name);
-                if (IsSupportedLanguage(l)) return l;
+                if (TryGetSupportedSystemLanguage(new Language(name), out var l)) return l;
             }
 
             return SupportedLanguageInfos.First().Language;
