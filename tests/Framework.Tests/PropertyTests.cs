@@ -21,6 +21,9 @@ namespace Framework.Tests
             Assert.Equal(26, property.GetModifiedValue(property.RawValue, new IntPropertyModifier[] { new ClampIntPropertyModifier { Min = 0, Max = 30 }, new PlusIntPropertyModifier(10) }));
             property.UnregisterModifier(plus);
             Assert.Equal(10, property.BufferdValue);
+            var times = new Property<int> { RawValue = 4 };
+            times.RegisterModifier(new MathIntPropertyModifier { Type = MathIntPropertyModifier.MathType.Multiply, Value = 1.5f, UseIntValue = true });
+            Assert.Equal(4, times.BufferdValue);
 
             var stored = 7;
             property.RawValueProxy = new CommonValueProxy<int>(() => stored, v => stored = v);

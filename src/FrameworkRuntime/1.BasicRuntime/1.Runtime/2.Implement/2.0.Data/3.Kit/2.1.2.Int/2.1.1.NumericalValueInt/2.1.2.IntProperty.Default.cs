@@ -21,7 +21,7 @@ public class MathIntPropertyModifier : IntPropertyModifier
                 case MathType.Subtract:
                     return IsFirst ? (int)Value - value : value - (int)Value;
                 case MathType.Multiply:
-                    return (int)(Value * value);
+                    return (int)Value * value;
                 case MathType.Divide:
                     return IsFirst ? (int)Value / value : value / (int)Value;
                 case MathType.Mod:
