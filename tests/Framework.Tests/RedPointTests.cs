@@ -41,7 +41,7 @@ namespace Framework.Tests
 
             calls.Clear();
             Assert.True(container.ClearAllRedPoint("mail"));
-            Assert.Equal(new[] { "mail" }, calls);
+            Assert.Equal(new[] { "system", "friend", "mail" }, calls);
             Assert.False(container.HasRedPoint("mail"));
             Assert.False(container.ClearAllRedPoint("mail"));
         }

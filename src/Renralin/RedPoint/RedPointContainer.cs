@@ -332,7 +332,11 @@ namespace FrameworkNs.RedPointNs
 
                 foreach (var child in this.childs)
                 {
-                    result |= child.Value.ClearAllRedPoint();
+                    if (!child.Value.ClearAllRedPoint())
+                        continue;
+
+                    child.Value.InvokePointChanged();
+                    result = true;
                 }
 
                 return result;
