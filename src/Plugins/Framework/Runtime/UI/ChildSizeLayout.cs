@@ -98,19 +98,24 @@ namespace FrameworkNs.UINs
             {
                 float left = 0;
                 float right = 0;
-
-                // 获取第一个子节点
-                var firstChild = transform.GetChild(0) as RectTransform;
-                left = firstChild.anchoredPosition.x + firstChild.rect.xMin;
-                right = firstChild.anchoredPosition.x + firstChild.rect.xMax;
-
-                // 计算其他子节点
-                for (int i = 1; i < childCount; i++)
+                bool first = true;
+                // 计算所有子节点
+                for (int i = 0; i < childCount; i++)
                 {
-                    if (transform.GetChild(i) is RectTransform child)
+                    Transform childTransform = transform.GetChild(i);
+                    if (childTransform.gameObject.activeSelf && childTransform is RectTransform child)
                     {
-                        left = Mathf.Min(left, child.anchoredPosition.x + child.rect.xMin);
-                        right = Mathf.Max(right, child.anchoredPosition.x + child.rect.xMax);
+                        if (first)
+                        {
+                            left = child.anchoredPosition.x + child.rect.xMin;
+                            right = child.anchoredPosition.x + child.rect.xMax;
+                            first = false;
+                        }
+                        else
+                        {
+                            left = Mathf.Min(left, child.anchoredPosition.x + child.rect.xMin);
+                            right = Mathf.Max(right, child.anchoredPosition.x + child.rect.xMax);
+                        }
                     }
                 }
                 width = Mathf.Abs(right - left);
