@@ -161,6 +161,10 @@ namespace Framework.Tests
             Assert.False(table.ById.TryGet(2, out Texture2D _));
             Assert.False(table.ById.TryGet(3, out Object _));
             Assert.Null(table.ById.Get(9));
+
+            table.Reload(new[] { new IconRef { Id = 9, Name = "note", VirtualPath = "Icons/note.txt" } });
+            Assert.Equal("note", table.ById.Get(9).name);
+            Assert.False(table.ById.TryGetVirtualReference(1, out _));
         }
 
         private struct IconRef : IAssetVirtualReference<int>, IAssetVirtualReference<string>
@@ -187,6 +191,8 @@ namespace Framework.Tests
             }
 
             protected override void OnWakeup() => Init(Refs);
+
+            public void Reload(IList<IconRef> refs) => Init(refs);
         }
     }
 }

@@ -59,6 +59,10 @@ namespace Framework.Tests
             Assert.Equal(1, table.ByName.Get("sword").Id);
             Assert.False(table.ById.TryGet(3, out _));
             Assert.Null(table.ByName.Get("bow"));
+
+            table.Reload(new[] { new Row(3, "bow") });
+            Assert.Equal("bow", table.ById[3].Name);
+            Assert.False(table.ById.TryGet(1, out _));
         }
 
         [Serializable]
@@ -84,15 +88,20 @@ namespace Framework.Tests
 
         private class ItemTable : Table<Row>
         {
-            public ItemTable(IList<Row> rows) => Init(rows);
+            public ItemTable(IList<Row> rows)
+            {
+                ById = CreateTableIndex(r => r.Id);
+                Init(rows);
+            }
 
             public ITableIndex<int> ById { get; private set; }
 
             public ITableIndex<string> ByName { get; private set; }
 
+            public void Reload(IList<Row> rows) => Init(rows);
+
             protected override void OnInit()
             {
-                ById = CreateTableIndex(r => r.Id);
                 ByName = CreateTableIndex(r => r.Name);
             }
         }

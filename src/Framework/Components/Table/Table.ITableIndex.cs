@@ -4,6 +4,7 @@ namespace FrameworkNs.TableNs
     {
         public interface ITableIndex
         {
+            void Rebuild();
         }
     }
 }

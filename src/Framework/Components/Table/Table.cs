@@ -18,6 +18,11 @@ namespace FrameworkNs.TableNs
         {
             this.items.Clear();
             this.items.AddRange(items);
+            foreach (var tableIndex in this.tableIndices)
+            {
+                tableIndex.Rebuild();
+            }
+
             this.OnInit();
         }
 
@@ -42,12 +47,22 @@ namespace FrameworkNs.TableNs
         private sealed class TableIndex<TKey> : ITableIndex<TKey>
         {
             private readonly Dictionary<TKey, TItem> dict = new Dictionary<TKey, TItem>();
+            private readonly List<TItem> items;
+            private readonly System.Func<TItem, TKey> keyGetter;
 
             public TableIndex(List<TItem> items, System.Func<TItem, TKey> keyGetter)
             {
-                foreach (var item in items)
+                this.items = items;
+                this.keyGetter = keyGetter;
+                this.Rebuild();
+            }
+
+            public void Rebuild()
+            {
+                this.dict.Clear();
+                foreach (var item in this.items)
                 {
-                    this.dict[keyGetter(item)] = item;
+                    this.dict[this.keyGetter(item)] = item;
                 }
             }
 

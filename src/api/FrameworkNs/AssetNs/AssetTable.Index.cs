@@ -4,6 +4,7 @@ namespace FrameworkNs.AssetNs
     {
         public interface IAssetTableIndex
         {
+            void Rebuild();
         }
 
         private sealed partial class AssetTableIndex<TKey>

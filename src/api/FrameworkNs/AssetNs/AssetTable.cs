@@ -46,6 +46,11 @@ namespace FrameworkNs.AssetNs
                 items.Add(new Item() { VirtualReference = assetVirtualReference });
             }
 
+            foreach (var tableIndex in tableIndices)
+            {
+                tableIndex.Rebuild();
+            }
+
             this.OnInit();
         }
 
@@ -186,14 +191,24 @@ namespace FrameworkNs.AssetNs
         {
             private readonly AssetTable<TAsset, TAssetVirtualReference> table;
             private readonly Dictionary<TKey, Item> dict;
+            private readonly List<Item> items;
+            private readonly Func<TAssetVirtualReference, TKey> keyGetter;
 
             public AssetTableIndex(AssetTable<TAsset, TAssetVirtualReference> table, List<Item> items, Func<TAssetVirtualReference, TKey> keyGetter)
             {
                 this.table = table;
                 this.dict = new Dictionary<TKey, Item>(items.Count);
-                foreach (var item in items)
+                this.items = items;
+                this.keyGetter = keyGetter;
+                this.Rebuild();
+            }
+
+            public void Rebuild()
+            {
+                this.dict.Clear();
+                foreach (var item in this.items)
                 {
-                    this.dict[keyGetter(item.VirtualReference)] = item;
+                    this.dict[this.keyGetter(item.VirtualReference)] = item;
                 }
             }
 
