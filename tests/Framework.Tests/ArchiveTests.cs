@@ -72,6 +72,10 @@ namespace Framework.Tests
             Assert.Equal(1, old.GetData<Progress>().Level);
             mgr.SaveArchive(old);
             Assert.True(File.Exists(Path.Combine(ArchiveDir, "Old", "HeroProgress.json")));
+
+            mgr.RegisterArchiveDataReader(new BrokenReader());
+            Assert.Contains("disk gone", CaptureLog(() => WaitDone(mgr.ReloadAllArchiveInfo())));
+            Assert.Equal(new[] { "Both", "Old" }, mgr.ArchiveInfos.Select(i => i.FullName).OrderBy(n => n));
         }
 
         [Fact]
@@ -367,6 +371,19 @@ namespace Framework.Tests
                 mgr.SetLoadedArchive(current);
             }
             return archive;
+        }
+
+        private class BrokenReader : IArchiveDataReader
+        {
+            public IEnumerable<DataBlockGroup> ReadAllDataBlockGroup(IList<Type> preloadArchiveDataTypes) => throw new IOException("disk gone");
+
+            public void Read(DataBlockGroup dataBlockGroup)
+            {
+            }
+
+            public void Remove(DataBlockGroup dataBlockGroup)
+            {
+            }
         }
 
         [Serializable]

@@ -56,25 +56,32 @@ namespace FrameworkNs.ArchiveNs
                 {
                     IArchiveDataReader reader = tempReaders[i];
                     asyncOperate.SetProgress((float)i / tempReaders.Count);
-                    foreach (var item in reader.ReadAllDataBlockGroup(readPreloadArchiveDataTypes))
+                    try
                     {
-                        InternalArchiveInfo archiveInfo = new InternalArchiveInfo();
-                        archiveInfo.Init(item, reader);
-                        try
+                        foreach (var item in reader.ReadAllDataBlockGroup(readPreloadArchiveDataTypes))
                         {
-                            if (tempArchiveInfoDict.TryGetValue(archiveInfo.FullName, out InternalArchiveInfo preArchiveInfo))
+                            InternalArchiveInfo archiveInfo = new InternalArchiveInfo();
+                            archiveInfo.Init(item, reader);
+                            try
                             {
-                                if (preArchiveInfo.ArchiveDataReader != archiveDataRW)
+                                if (tempArchiveInfoDict.TryGetValue(archiveInfo.FullName, out InternalArchiveInfo preArchiveInfo))
                                 {
-                                    preArchiveInfo.ArchiveDataReader?.Remove(preArchiveInfo.DataBlockGroup);
+                                    if (preArchiveInfo.ArchiveDataReader != archiveDataRW)
+                                    {
+                                        preArchiveInfo.ArchiveDataReader?.Remove(preArchiveInfo.DataBlockGroup);
+                                    }
                                 }
                             }
+                            catch (Exception e)
+                            {
+                                UnityEngine.Debug.LogException(e);
+                            }
+                            tempArchiveInfoDict[archiveInfo.FullName] = archiveInfo;
                         }
-                        catch (Exception e)
-                        {
-                            UnityEngine.Debug.LogException(e);
-                        }
-                        tempArchiveInfoDict[archiveInfo.FullName] = archiveInfo;
+                    }
+                    catch (Exception e)
+                    {
+                        UnityEngine.Debug.LogException(e);
                     }
                 }
                 UtilitiesNs.CollectionUtility.AddRange<IArchiveInfo>(archiveInfos, tempArchiveInfoDict.Values);
