@@ -157,6 +157,10 @@ namespace Framework.Tests
             Assert.Equal(2, hero.GetData<Progress>().Level);
             mgr.SaveAsArchive(hero, "Unread");
             Assert.Equal("map", ReadSlot(mgr, "Unread").GetData<Notes>().Text);
+
+            hero.GetData<Notes>().Text = null;
+            Assert.Contains("ArgumentNullException", CaptureLog(() => mgr.SaveAsArchive(hero, "Failed")));
+            Assert.Equal("map", ReadSlot(mgr, "Failed").GetData<Notes>().Text);
         }
 
         [Fact]

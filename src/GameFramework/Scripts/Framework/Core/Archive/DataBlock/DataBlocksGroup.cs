@@ -136,6 +136,7 @@ namespace FrameworkNs.ArchiveNs
                     catch (Exception e)
                     {
                         Debug.LogException(e);
+                        continue;
                     }
                     dataBlock.SetDatas(datas);
                 }
