@@ -44,6 +44,9 @@ namespace Framework.Tests
             Assert.Equal(2, copy.Dict.Count);
             Assert.Equal(2, copy.Dict.GetValueSafe("b", 0));
             Assert.Equal(-1, copy.Dict.GetValueSafe(null, -1));
+            copy.Dict["stale"] = 9;
+            copy.Dict.OnAfterDeserialize();
+            Assert.Equal(2, copy.Dict.Count);
             var (name, count) = copy.Tuple;
             Assert.Equal(("x", 1), (name, count));
             Assert.Equal(data.Pair, copy.Pair);

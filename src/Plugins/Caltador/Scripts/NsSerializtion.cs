@@ -45,6 +45,7 @@ namespace FrameworkNs.Serializtion.SVCNs
 
         public virtual void OnAfterDeserialize()
         {
+            Clear();
             EnsureCapacity(items.Length);
 
             for (var i = 0; i < items.Length; i++) this[items[i].K] = items[i].V;
