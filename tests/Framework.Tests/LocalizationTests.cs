@@ -40,13 +40,13 @@ namespace Framework.Tests
         }
 
         /// <summary>
-        /// en, zh-Hans (two tables), ar (own settings), de (no ini), fr (too little progress), shared language.ini, Keys.json.
+        /// en (display name only), zh-Hans (two tables), ar (own settings), de (no ini), fr (too little progress), shared language.ini, Keys.json.
         /// </summary>
         private I18nManager StartWithL10n(string systemLanguage = "en")
         {
             Write("L10n/language.ini", "[LanguageSetting]\nIsRTL=false\n[Glyphs]\nSize=10");
             Write("L10n/en.json", "{\"hello\":\"Hello\",\"count\":\"N={0}\"}");
-            Write("L10n/en.ini", "[LanguageDisplay]\nDisplayName=English\nProgress=1");
+            Write("L10n/en.ini", "[LanguageDisplay]\nDisplayName=English");
             Write("L10n/zh-Hans.json", "{\"hello\":\"你好\"}");
             Write("L10n/ui/zh-Hans.json", "{\"count\":\"数={0}\"}");
             Write("L10n/zh-Hans.ini", "[LanguageDisplay]\nProgress=0.8");

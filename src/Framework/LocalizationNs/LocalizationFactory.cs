@@ -65,7 +65,7 @@ namespace FrameworkNs.LocalizationNs
         public class LanguageDisplay
         {
             public string DisplayName;
-            public float Progress;
+            public float Progress = 1;
         }
         private class Localization : ILocalization
         {
