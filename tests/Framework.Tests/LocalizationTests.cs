@@ -88,11 +88,14 @@ namespace Framework.Tests
             Assert.Equal(new Language("en"), i18n.GetAvailableLanguage());
             Application.systemLanguage = SystemLanguage.Korean;
             Assert.Equal(new Language("en"), i18n.GetAvailableLanguage());
+            i18n.Init(new Language("not a culture"));
+            Assert.Equal(new Language("en"), i18n.GetAvailableLanguage());
 
             Assert.True(i18n.TryGetSupportedSystemLanguage(DefineLanguage.SChinese, out var zh));
             Assert.Equal("zh-Hans", zh.Name);
             Assert.False(i18n.TryGetSupportedSystemLanguage(DefineLanguage.Japanese, out _));
             Assert.Equal(DefineLanguage.TChinese, new Language("zh-TW").ToDefineLanguage());
+            Assert.Equal(DefineLanguage.English, new Language("not a culture").ToDefineLanguage());
             Assert.Equal(new Language("ko"), LanguageUtility.GetDefineLanguage(DefineLanguage.Korean));
         }
 

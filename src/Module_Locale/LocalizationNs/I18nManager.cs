@@ -156,7 +156,16 @@ namespace FrameworkNs.LocalizationNs
                     hashSet.Add(value.Language);
                 }
 
-                var culture = CultureInfo.GetCultureInfo(language.Name);
+                CultureInfo culture;
+                try
+                {
+                    culture = CultureInfo.GetCultureInfo(language.Name);
+                }
+                catch (CultureNotFoundException)
+                {
+                    supportedLanguage = Language.Undefined;
+                    return false;
+                }
                 const int TimesLimits = 10;
                 int times = TimesLimits;
                 while (times-- > 0)

@@ -63,7 +63,15 @@ namespace FrameworkNs.LocalizationNs
                 return defineLanguage;
             }
             
-            var culture = CultureInfo.GetCultureInfo(language.Name);
+            CultureInfo culture;
+            try
+            {
+                culture = CultureInfo.GetCultureInfo(language.Name);
+            }
+            catch (CultureNotFoundException)
+            {
+                return DefineLanguage.English;
+            }
             const int TimesLimits = 10;
             var times = TimesLimits;
             while (times-- > 0)
