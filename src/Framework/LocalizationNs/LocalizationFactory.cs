@@ -286,7 +286,7 @@ namespace FrameworkNs.LocalizationNs
                 if (internalSupportedLanguageInfos.TryGetValue(languageInfo.Language, out var oldInfo))
                 {
                     if(oldInfo == languageInfo) continue;
-                    supportedLanguages.Remove(languageInfo);
+                    supportedLanguages.Remove(oldInfo);
                 }
                 supportedLanguages.Add(languageInfo);
                 internalSupportedLanguageInfos[languageInfo.Language] = languageInfo;
