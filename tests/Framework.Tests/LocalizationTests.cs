@@ -195,8 +195,12 @@ namespace Framework.Tests
         {
             var i18n = StartWithL10n();
             var factory = (LocalizationFactory)i18n.LocalizationFactory;
-            factory.SetFallback(new Table());
+            var fallback = new Table();
+            fallback.Texts["bye"] = "Bye {0}";
+            factory.SetFallback(fallback);
             Assert.Equal(("From fallback", "other"), (i18n.GetText("hello"), i18n.GetText("other")));
+            i18n.SetLanguage(new Language("de"));
+            Assert.Equal(("Bye {0}", "Bye 2"), (i18n.GetText(new StringUsageHistory("bye")), i18n.GetFormartText(new StringUsageHistory("bye"), null, 2)));
 
             Write("mods/ja.json", "{\"hello\":\"こんにちは\"}");
             Write("mods/ja.ini", "[LanguageDisplay]\nDisplayName=Nihongo\nProgress=1");

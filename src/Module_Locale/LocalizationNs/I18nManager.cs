@@ -238,10 +238,7 @@ namespace FrameworkNs.LocalizationNs
                         }
                     }
                 }
-                else
-                {
-                    this.localizationFactory.Fallback?.TryGetText(stringUsageHistory.Current, ref text);
-                }
+                this.localizationFactory.Fallback?.TryGetText(stringUsageHistory.Current, ref text);
                 return text;
             }
             catch (Exception e)
@@ -293,10 +290,7 @@ namespace FrameworkNs.LocalizationNs
                         }
                     }
                 }
-                else
-                {
-                    this.localizationFactory.Fallback?.TryGetText(stringUsageHistory.Current, ref text);
-                }
+                this.localizationFactory.Fallback?.TryGetText(stringUsageHistory.Current, ref text);
                 text = string.IsNullOrEmpty(text) ? text : string.Format(text, args);
                 return text;
             }
