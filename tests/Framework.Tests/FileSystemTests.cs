@@ -39,6 +39,18 @@ namespace Framework.Tests
             Assert.False(File.Exists(file));
             accessor.DeleteDirectory("d");
             Assert.False(Directory.Exists(Path.Combine(TempDir, "a", "d")));
+
+            var workingDirectory = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(TempDir);
+            try
+            {
+                fs.WriteFile("bare.txt", Encoding.UTF8.GetBytes("here"));
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(workingDirectory);
+            }
+            Assert.Equal("here", File.ReadAllText(Path.Combine(TempDir, "bare.txt")));
         }
 
         [Fact]

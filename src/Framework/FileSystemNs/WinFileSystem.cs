@@ -38,7 +38,7 @@ namespace FrameworkNs.FileSystemNs
         public virtual void WriteFile(string filePath, byte[] fileBytes)
         {
             var dir  = Path.GetDirectoryName(filePath);
-            if(!Directory.Exists(dir))Directory.CreateDirectory(dir);
+            if(!string.IsNullOrEmpty(dir) && !Directory.Exists(dir))Directory.CreateDirectory(dir);
             File.WriteAllBytes(filePath, fileBytes);
         }
 
