@@ -29,7 +29,12 @@ namespace FrameworkNs.FileSystemNs
             var stream = LoadFile(path);
             if (stream == null || !stream.CanRead) return null;
             var bytes = new byte[stream.Length];
-            stream.Read(bytes, 0, bytes.Length);
+            var offset = 0;
+            int count;
+            while (offset < bytes.Length && (count = stream.Read(bytes, offset, bytes.Length - offset)) > 0)
+            {
+                offset += count;
+            }
             stream.Close();
             stream.Dispose();
             return bytes;
