@@ -315,7 +315,9 @@ namespace Framework.Tests
 
             Assert.Equal(2, PathUtil.CopyFolder(source, dest));
             Assert.Equal("b", File.ReadAllText(Path.Combine(dest, "sub", "b.txt")));
-            Assert.Equal(0, PathUtil.CopyFolder(source, dest));
+            Assert.Equal(-1, PathUtil.CopyFolder(source, dest));
+            File.Delete(Path.Combine(dest, "a.txt"));
+            Assert.Equal(-1, PathUtil.CopyFolder(source, dest));
             Assert.Equal(0, PathUtil.CopyFolder(Path.Combine(TempDir, "none"), dest));
             Assert.Equal(Directory.GetCurrentDirectory(), PathUtil.CurrentProjectDirectoy());
         }

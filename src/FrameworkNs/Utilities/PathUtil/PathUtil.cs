@@ -20,6 +20,7 @@ namespace FrameworkNs.UtilitiesNs
 		/// </summary>
 		/// <param name="sourceFolder">原文件路径 </param>
 		/// <param name="destFolder">目标文件路径 </param>
+		/// <returns>复制的文件数，复制失败返回 -1</returns>
 		public static int CopyFolder(string sourceFolder, string destFolder)
 		{
 			try
@@ -49,14 +50,16 @@ namespace FrameworkNs.UtilitiesNs
 					string folderName = Path.GetFileName(folder);
 					//获取目标文件夹的完整名称 
 					string destPath = Path.Combine(destFolder, folderName);
-					fileNum += CopyFolder(folder, destPath); //回归调用此方法 
+					var folderFileNum = CopyFolder(folder, destPath); //回归调用此方法 
+					if (folderFileNum < 0) return -1;
+					fileNum += folderFileNum;
 				}
 
 				return fileNum;
 			}
 			catch
 			{
-				return 0;
+				return -1;
 			}
 		}
 	}
