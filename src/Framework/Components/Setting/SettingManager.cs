@@ -47,7 +47,10 @@ namespace FrameworkNs.SettingNs
                 this.logger.LogException(exception);
             }
 
-            this.settings[settingType] = setting;
+            if (setting != null)
+            {
+                this.settings[settingType] = setting;
+            }
             return setting;
         }
 
