@@ -256,7 +256,7 @@ namespace FrameworkNs
 
             var archiveContext = new ArchiveContext(archive);
 
-            var progressCount = loadingModules.Count * 2;
+            var progressCount = loadingModules.Count * 3;
 
             var index = 0;
 
