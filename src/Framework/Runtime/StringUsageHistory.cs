@@ -15,7 +15,7 @@ namespace FrameworkNs
 
         public bool IsValid => History != null && History.Length > 0;
         public StringUsageHistory(params string[] history) => History = history;
-        public override string ToString() => History == null ? "" : History[History.Length - 1];
+        public override string ToString() => !IsValid ? "" : History[History.Length - 1];
 
         #region IReadOnlyList
 
