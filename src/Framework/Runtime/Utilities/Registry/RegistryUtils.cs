@@ -12,6 +12,7 @@ namespace FrameworkNs.UtilitiesNs
 		public static bool IsJudgeNode(string key)
 		{
 			RegistryKey reg = Registry.CurrentUser.OpenSubKey(key);
+			reg?.Close();
 			return reg != null;
 		}
 
@@ -20,9 +21,11 @@ namespace FrameworkNs.UtilitiesNs
 			RegistryKey reg = Registry.CurrentUser.OpenSubKey(key, true);
 			if (reg != null && reg.GetValue(prop) != null)
 			{
+				reg.Close();
 				return true;
 			}
 
+			reg?.Close();
 			return false;
 		}
 
