@@ -33,6 +33,11 @@ namespace FrameworkNs.UtilitiesNs
 			var list = new List<T>(value.Count);
 			foreach (var data in value)
 			{
+				if (data == null)
+				{
+					list.Add(default);
+					continue;
+				}
 				var json = JsonUtility.ToJson(data);
 				list.Add((T)JsonUtility.FromJson(json, data.GetType()));
 			}
@@ -54,6 +59,8 @@ namespace FrameworkNs.UtilitiesNs
 			for (var i = 0; i < value.Length; i++)
 			{
 				var data = value[i];
+				if (data == null)
+					continue;
 				var json = JsonUtility.ToJson(data);
 				arr[i] = (T)JsonUtility.FromJson(json, data.GetType());
 			}
