@@ -16,11 +16,22 @@ namespace Framework.Tests
         public void FrameManagersTickWhatIsRegisteredFromTheNextTick()
         {
             var ticker = new Ticker(log, "a");
+            var kept = new Ticker(log, "b");
+            var dropped = new Ticker(log, "dropped");
             Action<float> callback = dt => log.Add($"callback {dt}");
             UpdatableManager.Instance.Register(ticker);
             LateUpdatableManager.Instance.Register(ticker);
             FixedUpdatableManager.Instance.Register(ticker);
+            foreach (var t in new[] { kept, dropped })
+            {
+                UpdatableManager.Instance.Register(t);
+                LateUpdatableManager.Instance.Register(t);
+                FixedUpdatableManager.Instance.Register(t);
+            }
             UpdatableManager.Instance.AddUpdateCallback(callback);
+            UpdatableManager.Instance.Unregister(dropped);
+            LateUpdatableManager.Instance.Unregister(dropped);
+            FixedUpdatableManager.Instance.Unregister(dropped);
             PlayerLoop.FrameDeltaTime = 0.25f;
 
             RunFrames(1);
@@ -28,9 +39,19 @@ namespace Framework.Tests
             LateUpdatableManager.Instance.Unregister(ticker);
             FixedUpdatableManager.Instance.Unregister(ticker);
             UpdatableManager.Instance.RemoveUpdateCallback(callback);
+            UpdatableManager.Instance.Unregister(kept);
+            LateUpdatableManager.Instance.Unregister(kept);
+            FixedUpdatableManager.Instance.Unregister(kept);
+            UpdatableManager.Instance.Register(kept);
+            LateUpdatableManager.Instance.Register(kept);
+            FixedUpdatableManager.Instance.Register(kept);
             RunFrames(1);
 
-            Assert.Equal(new[] { "fixed a 0.02", "update a 0.25", "callback 0.25", "late a 0.25" }, log);
+            Assert.Equal(new[]
+            {
+                "fixed a 0.02", "fixed b 0.02", "update a 0.25", "update b 0.25", "callback 0.25", "late a 0.25", "late b 0.25",
+                "fixed b 0.02", "update b 0.25", "late b 0.25",
+            }, log);
         }
 
         [Fact]

@@ -40,6 +40,7 @@ namespace FrameworkNs
             if (updatable == null)
                 return;
 
+            toRemove.Remove(updatable);
             if (updatables.Contains(updatable))
                 return;
 
@@ -51,6 +52,7 @@ namespace FrameworkNs
             if (updatable == null)
                 return;
 
+            toAdd.Remove(updatable);
             if (!updatables.Contains(updatable))
                 return;
 

@@ -34,6 +34,7 @@ namespace FrameworkNs
                 return;
             }
 
+            this.toRemove.Remove(updatable);
             if (this.lateUpdatables.Contains(updatable))
             {
                 return;
@@ -49,6 +50,7 @@ namespace FrameworkNs
                 return;
             }
 
+            this.toAdd.Remove(updatable);
             if (!this.lateUpdatables.Contains(updatable))
             {
                 return;

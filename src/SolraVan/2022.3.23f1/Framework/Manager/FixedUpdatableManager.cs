@@ -35,6 +35,7 @@ namespace FrameworkNs
 		{
 			if (updatable == null)
 			{ return; }
+			toRemove.Remove(updatable);
 			if(fixedUpdatables.Contains(updatable))
 			{ return; }
 			toAdd.Add(updatable);
@@ -43,6 +44,7 @@ namespace FrameworkNs
 		{
 			if(updatable == null)
 			{ return; }
+			toAdd.Remove(updatable);
             if (!fixedUpdatables.Contains(updatable))
             { return; }
 			toRemove.Add(updatable);
