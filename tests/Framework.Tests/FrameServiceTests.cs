@@ -122,6 +122,9 @@ namespace Framework.Tests
             RunFrames(2);
 
             Assert.Empty(log);
+            timers.AddTimer(0f, 2, _ => log.Add("zero"));
+            RunFrames(3);
+            Assert.Equal(new[] { "zero", "zero" }, log);
         }
 
         [Fact]

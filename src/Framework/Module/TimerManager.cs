@@ -328,7 +328,10 @@ namespace FrameworkNs
                 RemainingTime -= dt;
                 if (RemainingTime <= 0)
                 {
-                    RemainingTime %= Intervals;
+                    if (Intervals > 0)
+                    {
+                        RemainingTime %= Intervals;
+                    }
                     RemainingTime += Intervals;
                     TriggerCount++;
 
