@@ -141,6 +141,12 @@ namespace Framework.Tests
             Assert.Equal(new[] { "run 0", "stopped 0", "run 1", "stopped 1", "run end", "outer end", "waited" }, log);
             Assert.True(operate.IsDone);
             Assert.Null(coroutines.StartCoroutine(null));
+
+            var reset = coroutines.StartCoroutine(Count("reset", 10));
+            ((IEnumerator)reset).Reset();
+            RunFrames(1);
+            Assert.True(reset.IsDone);
+            Assert.Equal("reset 0", log[^1]);
         }
 
         [Fact]

@@ -87,7 +87,13 @@ namespace FrameworkNs
                 }
                 if (Enumerator != null)
                 {
-                    Enumerator.Reset();
+                    try
+                    {
+                        Enumerator.Reset();
+                    }
+                    catch (System.NotSupportedException)
+                    {
+                    }
                     Enumerator = null;
                 }
             }
