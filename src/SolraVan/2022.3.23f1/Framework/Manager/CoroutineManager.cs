@@ -38,6 +38,7 @@ namespace FrameworkNs
                 return;
             handleDict.Remove(coroutineHandle.Enumerator);
             mono.StopCoroutine(coroutineHandle.Coroutine);
+            coroutineHandle.Cancel();
         }
 
         IEnumerator Run(IEnumerator enumerator)
