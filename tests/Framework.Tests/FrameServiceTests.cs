@@ -224,6 +224,7 @@ namespace Framework.Tests
             GameBehaviour.RemoveInstance();
             RunFrames(1);
             Assert.False(behaviour);
+            Assert.False(behaviour.Created);
 
             var mono = SingletonMonoObject<GameMono>.Instance;
             Assert.Same(mono, SingletonMonoObject<GameMono>.Instance);
@@ -329,6 +330,7 @@ namespace Framework.Tests
         {
             public bool Created;
             protected override void OnCreateInstance() => Created = true;
+            protected override void OnRemoveInstance() => Created = false;
         }
 
         private class GameMono : MonoBehaviour

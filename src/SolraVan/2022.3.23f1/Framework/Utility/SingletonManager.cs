@@ -110,6 +110,8 @@ namespace FrameworkNs
         {
             if (instance!=null)
             {
+                SingletonManager.Instance.Unregister(instance);
+                instance.OnRemoveInstance();
                 Destroy(instance.gameObject);
                 instance = null;
             }
