@@ -220,16 +220,19 @@ namespace FrameworkNs.PoolNs
             {
                 get
                 {
-                    if (instance == null)
+                    lock (poolContainers)
                     {
-                        instance = new InternalConcurrentCollectionContainer<T>();
+                        if (instance == null)
+                        {
+                            instance = new InternalConcurrentCollectionContainer<T>();
 
-                        InitClearMethod();
+                            InitClearMethod();
 
-                        poolContainers.Add(instance);
+                            poolContainers.Add(instance);
+                        }
+
+                        return instance;
                     }
-
-                    return instance;
                 }
             }
 
