@@ -66,7 +66,7 @@ namespace FrameworkNs.UtilitiesNs
 				return;
 			if (owner == null || owner is Object owner1 && !owner1)
 				return;
-			if (monoProxies.TryGetValue(owner, out monoProxy))
+			if (monoProxies.TryGetValue(owner, out monoProxy) && monoProxy)
 				return;
 			var go = new GameObject(string.IsNullOrEmpty(name) ? $"{owner.GetType().Name} [Proxy]" : name);
 			go.transform.SetParent(Root, true);
