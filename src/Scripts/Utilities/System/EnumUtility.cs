@@ -24,7 +24,7 @@ namespace FrameworkNs.UtilitiesNs
       {
          public bool Equals(T x, T y)
          {
-            return x.GetHashCode() == y.GetHashCode();
+            return System.Collections.Generic.EqualityComparer<T>.Default.Equals(x, y);
          }
 
          public int GetHashCode(T obj)
