@@ -62,7 +62,7 @@ namespace FrameworkNs.UINs
         {
             Press();
 
-            if (!IsActive() || !IsInteractable() && allowNonInteractiveClick)
+            if (!IsActive() || !IsInteractable())
                 return;
 
             DoStateTransition(SelectionState.Pressed, false);
