@@ -75,7 +75,7 @@ namespace FrameworkNs.UtilitiesNs
          if (count > 0)
          {
             double duration = Time.realtimeSinceStartupAsDouble - startTime;
-            idealQuantity = (int)Math.Round(updateDuration / (duration / count));
+            idealQuantity = (int)Math.Min(Math.Round(updateDuration / (duration / count)), int.MaxValue);
          }
 		 
          // 一轮更新结束
