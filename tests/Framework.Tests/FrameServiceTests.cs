@@ -19,32 +19,30 @@ namespace Framework.Tests
             var kept = new Ticker(log, "b");
             var dropped = new Ticker(log, "dropped");
             Action<float> callback = dt => log.Add($"callback {dt}");
-            UpdatableManager.Instance.Register(ticker);
-            LateUpdatableManager.Instance.Register(ticker);
-            FixedUpdatableManager.Instance.Register(ticker);
-            foreach (var t in new[] { kept, dropped })
+            void Register(Ticker t)
             {
                 UpdatableManager.Instance.Register(t);
                 LateUpdatableManager.Instance.Register(t);
                 FixedUpdatableManager.Instance.Register(t);
             }
+            void Unregister(Ticker t)
+            {
+                UpdatableManager.Instance.Unregister(t);
+                LateUpdatableManager.Instance.Unregister(t);
+                FixedUpdatableManager.Instance.Unregister(t);
+            }
+            Register(ticker);
+            Register(kept);
+            Register(dropped);
             UpdatableManager.Instance.AddUpdateCallback(callback);
-            UpdatableManager.Instance.Unregister(dropped);
-            LateUpdatableManager.Instance.Unregister(dropped);
-            FixedUpdatableManager.Instance.Unregister(dropped);
+            Unregister(dropped);
             PlayerLoop.FrameDeltaTime = 0.25f;
 
             RunFrames(1);
-            UpdatableManager.Instance.Unregister(ticker);
-            LateUpdatableManager.Instance.Unregister(ticker);
-            FixedUpdatableManager.Instance.Unregister(ticker);
+            Unregister(ticker);
             UpdatableManager.Instance.RemoveUpdateCallback(callback);
-            UpdatableManager.Instance.Unregister(kept);
-            LateUpdatableManager.Instance.Unregister(kept);
-            FixedUpdatableManager.Instance.Unregister(kept);
-            UpdatableManager.Instance.Register(kept);
-            LateUpdatableManager.Instance.Register(kept);
-            FixedUpdatableManager.Instance.Register(kept);
+            Unregister(kept);
+            Register(kept);
             RunFrames(1);
 
             Assert.Equal(new[]
