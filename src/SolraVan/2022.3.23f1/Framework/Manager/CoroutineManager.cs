@@ -37,7 +37,6 @@ namespace FrameworkNs
             if (coroutineHandle.IsDone || coroutineHandle.Coroutine == null)
                 return;
             handleDict.Remove(coroutineHandle.Enumerator);
-            mono.StopCoroutine(coroutineHandle.Coroutine);
             coroutineHandle.Cancel();
         }
 
