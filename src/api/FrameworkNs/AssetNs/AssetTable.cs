@@ -191,14 +191,12 @@ namespace FrameworkNs.AssetNs
         {
             private readonly AssetTable<TAsset, TAssetVirtualReference> table;
             private readonly Dictionary<TKey, Item> dict;
-            private readonly List<Item> items;
             private readonly Func<TAssetVirtualReference, TKey> keyGetter;
 
             public AssetTableIndex(AssetTable<TAsset, TAssetVirtualReference> table, List<Item> items, Func<TAssetVirtualReference, TKey> keyGetter)
             {
                 this.table = table;
                 this.dict = new Dictionary<TKey, Item>(items.Count);
-                this.items = items;
                 this.keyGetter = keyGetter;
                 this.Rebuild();
             }
@@ -206,7 +204,7 @@ namespace FrameworkNs.AssetNs
             public void Rebuild()
             {
                 this.dict.Clear();
-                foreach (var item in this.items)
+                foreach (var item in this.table.items)
                 {
                     this.dict[this.keyGetter(item.VirtualReference)] = item;
                 }
