@@ -7,17 +7,17 @@ namespace FrameworkNs.EventNs
     {
         public static void RegisterA<TArgs>(this IEventListener eventListener, AEventCallback<TArgs> eventCallback) where TArgs : IEventArgs
         {
-            var index = Framework.Event.GetCallbackHandler<TArgs, CallbackHandlerArgs<TArgs>>();
-            Register(eventListener, index, eventCallback);
-            index.AddCallback(eventCallback);
+            var callbackHandler = Framework.Event.GetCallbackHandler<TArgs, CallbackHandlerArgs<TArgs>>();
+            Register(eventListener, callbackHandler, eventCallback);
+            callbackHandler.AddCallback(eventCallback);
         }
 
         public static void UnregisterA<TArgs>(this IEventListener eventListener, AEventCallback<TArgs> eventCallback)
             where TArgs : IEventArgs
         {
-            var index = Framework.Event.GetCallbackHandler<TArgs, CallbackHandlerArgs<TArgs>>();
-            Unregister(eventListener, index, eventCallback);
-            index.RemoveCallback(eventCallback);
+            var callbackHandler = Framework.Event.GetCallbackHandler<TArgs, CallbackHandlerArgs<TArgs>>();
+            Unregister(eventListener, callbackHandler, eventCallback);
+            callbackHandler.RemoveCallback(eventCallback);
         }
 
         public static TArgs DispatchA<TArgs>(this IEventSender eventSender, TArgs args) where TArgs : IEventArgs
@@ -65,17 +65,17 @@ namespace FrameworkNs.EventNs
         public static void Register<E>(this IEventListener eventListener, E eventIndex, EventCallback eventCallback)
             where E : struct, Enum, IConvertible
         {
-            var index = Framework.Event.GetCallbackHandler<E, E, CallbackHandler>(eventIndex);
-            Register(eventListener, index, eventCallback);
-            index.AddCallback(eventCallback);
+            var callbackHandler = Framework.Event.GetCallbackHandler<E, E, CallbackHandler>(eventIndex);
+            Register(eventListener, callbackHandler, eventCallback);
+            callbackHandler.AddCallback(eventCallback);
         }
 
         public static void Unregister<E>(this IEventListener eventListener, E eventIndex, EventCallback eventCallback)
             where E : struct, Enum, IConvertible
         {
-            var index = Framework.Event.GetCallbackHandler<E, E, CallbackHandler>(eventIndex);
-            Unregister(eventListener, index, eventCallback);
-            index.RemoveCallback(eventCallback);
+            var callbackHandler = Framework.Event.GetCallbackHandler<E, E, CallbackHandler>(eventIndex);
+            Unregister(eventListener, callbackHandler, eventCallback);
+            callbackHandler.RemoveCallback(eventCallback);
         }
 
         public static void Dispatch<E>(this IEventSender eventSender, E eventIndex) where E : struct, Enum, IConvertible
@@ -111,17 +111,17 @@ namespace FrameworkNs.EventNs
         public static void Register<E, T1>(this IEventListener eventListener, E eventIndex,
             EventCallback<T1> eventCallback) where E : struct, Enum, IConvertible
         {
-            var index = Framework.Event.GetCallbackHandler<E, E, CallbackHandler<T1>>(eventIndex);
-            Register(eventListener, index, eventCallback);
-            index.AddCallback(eventCallback);
+            var callbackHandler = Framework.Event.GetCallbackHandler<E, E, CallbackHandler<T1>>(eventIndex);
+            Register(eventListener, callbackHandler, eventCallback);
+            callbackHandler.AddCallback(eventCallback);
         }
 
         public static void Unregister<E, T1>(this IEventListener eventListener, E eventIndex,
             EventCallback<T1> eventCallback) where E : struct, Enum, IConvertible
         {
-            var index = Framework.Event.GetCallbackHandler<E, E, CallbackHandler<T1>>(eventIndex);
-            Unregister(eventListener, index, eventCallback);
-            index.RemoveCallback(eventCallback);
+            var callbackHandler = Framework.Event.GetCallbackHandler<E, E, CallbackHandler<T1>>(eventIndex);
+            Unregister(eventListener, callbackHandler, eventCallback);
+            callbackHandler.RemoveCallback(eventCallback);
         }
 
         public static T1 Dispatch<E, T1>(this IEventSender eventSender, E eventIndex, T1 t1)
