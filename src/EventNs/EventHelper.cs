@@ -41,8 +41,8 @@ namespace FrameworkNs.EventNs
         {
             public void Invoke(TArgs value)
             {
-                var tmp = this.BeginInvoke();
-                foreach (var callback in tmp)
+                var list = this.BeginInvoke();
+                foreach (var callback in list)
                 {
                     try
                     {
@@ -54,7 +54,7 @@ namespace FrameworkNs.EventNs
                     }
                 }
 
-                EndInvoke(tmp);
+                EndInvoke(list);
             }
         }
 
@@ -87,8 +87,8 @@ namespace FrameworkNs.EventNs
         {
             public void Invoke()
             {
-                var tmp = this.BeginInvoke();
-                foreach (var callback in tmp)
+                var list = this.BeginInvoke();
+                foreach (var callback in list)
                 {
                     try
                     {
@@ -100,7 +100,7 @@ namespace FrameworkNs.EventNs
                     }
                 }
 
-                EndInvoke(tmp);
+                EndInvoke(list);
             }
         }
 
@@ -136,8 +136,8 @@ namespace FrameworkNs.EventNs
         {
             public void Invoke(T1 value)
             {
-                var tmp = this.BeginInvoke();
-                foreach (var callback in tmp)
+                var list = this.BeginInvoke();
+                foreach (var callback in list)
                 {
                     try
                     {
@@ -149,7 +149,7 @@ namespace FrameworkNs.EventNs
                     }
                 }
 
-                EndInvoke(tmp);
+                EndInvoke(list);
             }
         }
 
