@@ -91,9 +91,9 @@ namespace FrameworkNs.EventNs
 
                         return callBackHandler;
                     }
-                    T obj = new T();
-                    callbackHandlers[number] = obj;
-                    return obj;
+                    T newHandler = new T();
+                    callbackHandlers[number] = newHandler;
+                    return newHandler;
                 }
             }
             
