@@ -60,14 +60,14 @@ namespace FrameworkNs {
         }
 
         private void AddModule(Type moduleType) {
-            var flag = false;
+            var hasScenes = false;
             var attrs = moduleType.GetCustomAttributes<ModuleSceneAttribute>();
             foreach (var attr in attrs) {
                 if (attr.Scenes == null || attr.Scenes.Length == 0) {
                     continue;
                 }
 
-                flag = true;
+                hasScenes = true;
                 for (var i = 0; i < attr.Scenes.Length; i++) {
                     var scene = attr.Scenes[i];
                     if (!sceneModuleDict.TryGetValue(scene, out var types)) {
@@ -79,7 +79,7 @@ namespace FrameworkNs {
                 }
             }
 
-            if (flag) {
+            if (hasScenes) {
                 return;
             }
 
@@ -139,16 +139,16 @@ namespace FrameworkNs {
                 }
             }
 
-            var flag = false;
+            var hasCircle = false;
             foreach (var kv in typeToNode) {
                 var pathList = new LinkedList<Node>();
                 if (CheckCircle(kv.Value, pathList)) {
                     Debug.LogError(string.Join("->", pathList.Select(t => t.Type.Name)));
-                    flag = true;
+                    hasCircle = true;
                 }
             }
 
-            if (flag) {
+            if (hasCircle) {
                 return;
             }
 
