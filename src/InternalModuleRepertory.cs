@@ -163,23 +163,23 @@ namespace FrameworkNs {
             }
         }
 
-        private static bool CheckCircle(Node node, LinkedList<Node> target) {
-            return CheckCircle(node, node, target);
+        private static bool CheckCircle(Node node, LinkedList<Node> path) {
+            return CheckCircle(node, node, path);
         }
 
-        private static bool CheckCircle(Node node, Node flag, LinkedList<Node> target) {
-            if (target.Contains(node)) {
+        private static bool CheckCircle(Node node, Node startNode, LinkedList<Node> path) {
+            if (path.Contains(node)) {
                 return false;
             }
 
-            target.AddLast(node);
+            path.AddLast(node);
             foreach (var childNode in node.Nodes) {
-                if (childNode == flag) {
-                    target.AddLast(childNode);
+                if (childNode == startNode) {
+                    path.AddLast(childNode);
                     return true;
                 }
 
-                if (CheckCircle(childNode, flag, target)) {
+                if (CheckCircle(childNode, startNode, path)) {
                     return true;
                 }
             }
