@@ -43,8 +43,8 @@ namespace FrameworkNs {
         private void CollectionModules() {
             var assemblies = new List<Assembly>(AppDomain.CurrentDomain.GetAssemblies());
             var moduleTypeBase = typeof(IModule);
-            foreach (var assemblyTmp in assemblies) {
-                var types = assemblyTmp.GetTypes();
+            foreach (var assembly in assemblies) {
+                var types = assembly.GetTypes();
                 foreach (var type in types) {
                     if (type.IsAbstract) {
                         continue;
