@@ -46,8 +46,8 @@ namespace FrameworkNs.IoC
 
         private object DependencyInjection(Type serviceType, ServiceConfig serviceConfig, Dictionary<Type, object> objectCache)
         {
-            var obj = Activator.CreateInstance(serviceConfig.RawType, true);
-            objectCache[serviceType] = obj;
+            var service = Activator.CreateInstance(serviceConfig.RawType, true);
+            objectCache[serviceType] = service;
 
             if (serviceConfig.DependencyProperty != null && serviceConfig.DependencyProperty.Length > 0)
             {
@@ -56,29 +56,29 @@ namespace FrameworkNs.IoC
                     var fieldInfo = serviceConfig.DependencyProperty[i];
                     if (objectCache.TryGetValue(fieldInfo.FieldType, out var value))
                     {
-                        fieldInfo.SetValue(obj, value);
+                        fieldInfo.SetValue(service, value);
                         continue;
                     }
 
                     var dependencyConfig = this.services[fieldInfo.FieldType];
                     if (dependencyConfig.singleObject is { } && !dependencyConfig.singleObject.Equals(null))
                     {
-                        fieldInfo.SetValue(obj, dependencyConfig.singleObject);
+                        fieldInfo.SetValue(service, dependencyConfig.singleObject);
                     }
                     else
                     {
                         value = this.DependencyInjection(fieldInfo.FieldType, dependencyConfig, objectCache);
-                        fieldInfo.SetValue(obj, value);
+                        fieldInfo.SetValue(service, value);
                     }
                 }
             }
 
             if (serviceConfig.IsSingleton)
             {
-                serviceConfig.singleObject = obj;
+                serviceConfig.singleObject = service;
             }
 
-            return obj;
+            return service;
         }
     }
 }
