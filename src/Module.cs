@@ -132,7 +132,7 @@ namespace FrameworkNs
 
         void IInitializableModule.OnCreate()
         {
-            instance = (TModule)(IModule)this;
+            instance = (TModule)this;
 
             SingletonManager.Instance.Register(this);
             try
