@@ -92,7 +92,7 @@ namespace FrameworkNs
                 {
                     return instance;
                 }
-                T targetInHierarchy = (T)((UnityEngine.Object)FindObjectOfType(typeof(T)));
+                T targetInHierarchy = (T)FindObjectOfType(typeof(T));
                 if (targetInHierarchy)
                 {
                     instance = targetInHierarchy;
