@@ -54,11 +54,11 @@ namespace FrameworkNs
                 }
                 else
                 {
-                    var i = new T();
-                    if(i is Singleton<T> singleton)
+                    var newInstance = new T();
+                    if(newInstance is Singleton<T> singleton)
                         singleton.OnCreateInstance();
-                    SingletonManager.Instance.Register(i);
-                    instance = i;
+                    SingletonManager.Instance.Register(newInstance);
+                    instance = newInstance;
                     isInstanceCreated = true;
                     return instance;
                 }
