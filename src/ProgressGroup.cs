@@ -65,7 +65,7 @@ namespace FrameworkNs
             for (int i = 0; i < handles.Count; i++)
             {
                 Handle handle = handles[i];
-                float weight = (float)handle.Weight / totalWeight;
+                float weight = handle.Weight / totalWeight;
                 progress += handle.Progress * weight;
             }
         }
