@@ -97,8 +97,7 @@ namespace FrameworkNs
                 {
                     return;
                 }
-                var instance = LateUpdatableManager.Instance;
-                instance.OnLateUpdate();
+                LateUpdatableManager.Instance.OnLateUpdate();
             }
         }
     }
