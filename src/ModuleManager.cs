@@ -131,7 +131,7 @@ namespace FrameworkNs
             {
                 foreach (var moduleItem in loadingModules)
                 {
-                    if (!moduleItem.IsLoadable)
+                    if (!moduleItem.IsLoaded)
                     {
                         continue;
                     }
@@ -145,7 +145,7 @@ namespace FrameworkNs
                         Debug.unityLogger.LogException(e);
                     }
 
-                    moduleItem.IsLoadable = false;
+                    moduleItem.IsLoaded = false;
                 }
             }
             else
@@ -157,7 +157,7 @@ namespace FrameworkNs
                         continue;
                     }
 
-                    if (!moduleItem.IsLoadable)
+                    if (!moduleItem.IsLoaded)
                     {
                         continue;
                     }
@@ -171,7 +171,7 @@ namespace FrameworkNs
                         Debug.unityLogger.LogException(e);
                     }
 
-                    moduleItem.IsLoadable = false;
+                    moduleItem.IsLoaded = false;
                 }
             }
         }
@@ -566,7 +566,7 @@ namespace FrameworkNs
             public IInitializableModule InitializableModule;
             public IStartableModule StartableModule;
 
-            public bool IsLoadable;
+            public bool IsLoaded;
             public IAsyncLoadableModule AsyncLoadableModule;
             public ILoadableModule LoadableModule;
 
@@ -669,7 +669,7 @@ namespace FrameworkNs
             var progressCount = loadingModules.Count + 1;
             for (var i = 0; i < loadingModules.Count; i++)
             {
-                if (!loadingModules[i].IsLoadable)
+                if (!loadingModules[i].IsLoaded)
                 {
                     if (loadingModules[i].AsyncLoadableModule != null)
                     {
@@ -723,7 +723,7 @@ namespace FrameworkNs
 
             for (var i = 0; i < loadingModules.Count; i++)
             {
-                if (!loadingModules[i].IsLoadable && loadingModules[i].LoadableModule != null)
+                if (!loadingModules[i].IsLoaded && loadingModules[i].LoadableModule != null)
                 {
                     Log($"LoadModule {loadingModules[i].ModuleType.Name} {sw.Elapsed:g}");
 
@@ -737,7 +737,7 @@ namespace FrameworkNs
                     }
                 }
 
-                loadingModules[i].IsLoadable = true;
+                loadingModules[i].IsLoaded = true;
 
                 stepCompletedModule.Add(loadingModules[i].ModuleType);
                 try
