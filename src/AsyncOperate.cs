@@ -22,24 +22,24 @@ namespace FrameworkNs
 			{
 				if (isDone)
 				{
-                    LogisDone();
+                    NotifyCompletedOnce();
 					return true;
 				}
 				if (isCancel)
 				{
-                    LogisCancel();
+                    NotifyCompleted();
 					return true;
 				}
 				Update();
 				if (isCancel || isDone)
 				{
-                    LogisCancel();
+                    NotifyCompleted();
 					return true;
 				}
 				return this.isDone;
 			}
 		}
-        void LogisDone()
+        void NotifyCompletedOnce()
         {
             if (!isCallback)
             {
@@ -49,7 +49,7 @@ namespace FrameworkNs
                 OnCompleted?.Invoke(this);
             }
         }
-        void LogisCancel()
+        void NotifyCompleted()
         {
             isCallback = true;
             progress = 1;
