@@ -13,14 +13,14 @@ public static class PropertyAccessorUtility
                                               BindingFlags.FlattenHierarchy;
 
 
-    private static Dictionary<Type, Func<PropertyInfo, object, IPropertyAccessor>> valueGSMap;
+    private static Dictionary<Type, Func<PropertyInfo, object, IPropertyAccessor>> accessorFactories;
 
 
     public static void RegisterPropertyAccessor<T>(Func<PropertyInfo, object, IPropertyAccessor> factory)
     {
-        if (valueGSMap.ContainsKey(typeof(T))) return;
+        if (accessorFactories.ContainsKey(typeof(T))) return;
 
-        valueGSMap[typeof(T)] = factory;
+        accessorFactories[typeof(T)] = factory;
     }
 
     public static IPropertyAccessor GetPropertyAccessor(Type targetType, object target, string propertyName)
@@ -33,7 +33,7 @@ public static class PropertyAccessorUtility
 
     public static IPropertyAccessor GetPropertyAccessor(PropertyInfo propertyInfo, object target)
     {
-        valueGSMap.TryGetValue(propertyInfo.PropertyType, out var factory);
+        accessorFactories.TryGetValue(propertyInfo.PropertyType, out var factory);
         if (factory == null) return null;
 
         return factory.Invoke(propertyInfo, target);
@@ -41,7 +41,7 @@ public static class PropertyAccessorUtility
 
     static PropertyAccessorUtility()
     {
-        valueGSMap = new Dictionary<Type, Func<PropertyInfo, object, IPropertyAccessor>>()
+        accessorFactories = new Dictionary<Type, Func<PropertyInfo, object, IPropertyAccessor>>()
         {
             {typeof(byte), (p, o) => new ReflectionPropertyAccessor<byte>(p ,o)},
             {typeof(sbyte), (p, o) => new ReflectionPropertyAccessor<sbyte>(p ,o)},
