@@ -63,12 +63,12 @@ public sealed class ReflectionPropertyAccessor<T> : IPropertyAccessor<T>
 
         if (propertyInfo.CanRead)
         {
-            var getMethods = propertyInfo.GetGetMethod(true);
-            if (getMethods != null)
+            var getMethod = propertyInfo.GetGetMethod(true);
+            if (getMethod != null)
             {
                 try
                 {
-                    getValueDelegate = System.Delegate.CreateDelegate(typeof(GetValueDelegate), target, getMethods) as GetValueDelegate;
+                    getValueDelegate = System.Delegate.CreateDelegate(typeof(GetValueDelegate), target, getMethod) as GetValueDelegate;
                 }
                 catch (System.Exception e)
                 {
@@ -79,12 +79,12 @@ public sealed class ReflectionPropertyAccessor<T> : IPropertyAccessor<T>
 
         if (propertyInfo.CanWrite)
         {
-            var setMethods = propertyInfo.GetSetMethod(true);
-            if (setMethods != null)
+            var setMethod = propertyInfo.GetSetMethod(true);
+            if (setMethod != null)
             {
                 try
                 {
-                    setValueDelegate = System.Delegate.CreateDelegate(typeof(SetValueDelegate), target, setMethods) as SetValueDelegate;
+                    setValueDelegate = System.Delegate.CreateDelegate(typeof(SetValueDelegate), target, setMethod) as SetValueDelegate;
                 }
                 catch (System.Exception e)
                 {
