@@ -53,7 +53,7 @@ namespace FrameworkNs.IoC
                 fields.Clear();
                 foreach (var fieldInfo in serviceConfig.RawType.GetFields(BindingFlags.Public | BindingFlags.NonPublic |BindingFlags.Instance))
                 {
-                    if (fieldInfo.IsDefined(dependencyInjectionType) && services.TryGetValue(fieldInfo.FieldType, out var type))
+                    if (fieldInfo.IsDefined(dependencyInjectionType) && services.TryGetValue(fieldInfo.FieldType, out _))
                     {
                         fields.Add(fieldInfo);
                     }
