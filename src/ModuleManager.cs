@@ -1144,8 +1144,7 @@ namespace FrameworkNs
 
         public T GetModule<T>() where T : IModule
         {
-            var module = GetModuleByType(typeof(T));
-            return (T) module;
+            return (T) GetModuleByType(typeof(T));
         }
     }
 }
