@@ -26,8 +26,7 @@ namespace FrameworkNs
             }
             CoroutineHandle handle = new CoroutineHandle(enumerator);
             handleDict.Add(enumerator, handle);
-            var coroutine = mono.StartCoroutine(Run(enumerator));
-            handle.Coroutine = coroutine;
+            handle.Coroutine = mono.StartCoroutine(Run(enumerator));
             return handle;
         }
         public void StopCoroutine(CoroutineOperate handle)
