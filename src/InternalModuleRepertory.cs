@@ -43,8 +43,8 @@ namespace FrameworkNs {
         private void CollectionModules() {
             var assemblies = new List<Assembly>(AppDomain.CurrentDomain.GetAssemblies());
             var moduleTypeBase = typeof(IModule);
-            foreach (var assemblyTmp in assemblies) {
-                var types = assemblyTmp.GetTypes();
+            foreach (var assembly in assemblies) {
+                var types = assembly.GetTypes();
                 foreach (var type in types) {
                     if (type.IsAbstract) {
                         continue;
@@ -60,14 +60,14 @@ namespace FrameworkNs {
         }
 
         private void AddModule(Type moduleType) {
-            var flag = false;
+            var hasScenes = false;
             var attrs = moduleType.GetCustomAttributes<ModuleSceneAttribute>();
             foreach (var attr in attrs) {
                 if (attr.Scenes == null || attr.Scenes.Length == 0) {
                     continue;
                 }
 
-                flag = true;
+                hasScenes = true;
                 for (var i = 0; i < attr.Scenes.Length; i++) {
                     var scene = attr.Scenes[i];
                     if (!sceneModuleDict.TryGetValue(scene, out var types)) {
@@ -79,7 +79,7 @@ namespace FrameworkNs {
                 }
             }
 
-            if (flag) {
+            if (hasScenes) {
                 return;
             }
 
@@ -139,16 +139,16 @@ namespace FrameworkNs {
                 }
             }
 
-            var flag = false;
+            var hasCircle = false;
             foreach (var kv in typeToNode) {
                 var pathList = new LinkedList<Node>();
                 if (CheckCircle(kv.Value, pathList)) {
                     Debug.LogError(string.Join("->", pathList.Select(t => t.Type.Name)));
-                    flag = true;
+                    hasCircle = true;
                 }
             }
 
-            if (flag) {
+            if (hasCircle) {
                 return;
             }
 
@@ -163,23 +163,23 @@ namespace FrameworkNs {
             }
         }
 
-        private static bool CheckCircle(Node node, LinkedList<Node> target) {
-            return CheckCircle(node, node, target);
+        private static bool CheckCircle(Node node, LinkedList<Node> path) {
+            return CheckCircle(node, node, path);
         }
 
-        private static bool CheckCircle(Node node, Node flag, LinkedList<Node> target) {
-            if (target.Contains(node)) {
+        private static bool CheckCircle(Node node, Node startNode, LinkedList<Node> path) {
+            if (path.Contains(node)) {
                 return false;
             }
 
-            target.AddLast(node);
+            path.AddLast(node);
             foreach (var childNode in node.Nodes) {
-                if (childNode == flag) {
-                    target.AddLast(childNode);
+                if (childNode == startNode) {
+                    path.AddLast(childNode);
                     return true;
                 }
 
-                if (CheckCircle(childNode, flag, target)) {
+                if (CheckCircle(childNode, startNode, path)) {
                     return true;
                 }
             }
