@@ -15,12 +15,11 @@ namespace FrameworkNs.NavMeshNs
                 Offset.x + Random.Range(0, Size.x),
                 Offset.y + Random.Range(0, Size.y),
                 Offset.z + Random.Range(0, Size.z));
-            var tarsfrom = transform;
             // Offset表示的是GetBounds的中心
             position.x -= Size.x * 0.5f;
             position.y -= Size.y * 0.5f;
             position.z -= Size.z * 0.5f;
-            position = tarsfrom.localToWorldMatrix.MultiplyPoint(position);
+            position = transform.localToWorldMatrix.MultiplyPoint(position);
             if (SamplePosition &&
                 NavMesh.SamplePosition(position, out var hit, SampleDistance, NavMesh.AllAreas))
                 position = hit.position;
