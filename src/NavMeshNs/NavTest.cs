@@ -40,12 +40,12 @@ namespace FrameworkNs.NavMeshNs
             if (TargetPoint == null)
                 return;
             var src = StartPoint.transform.position;
-            var dist = TargetPoint.transform.position;
+            var destination = TargetPoint.transform.position;
             if (UseBounds && TargetPoint.TryGetComponent<NavTargetBounds>(out var bounds))
-                dist = bounds.GetRandomPosition();
-            if (SamplePosition && NavMesh.SamplePosition(dist, out var hit, SampleDistance, NavMesh.AllAreas))
-                dist = hit.position;
-            findPath = NavMesh.CalculatePath(src, dist, NavMesh.AllAreas, navMeshPath);
+                destination = bounds.GetRandomPosition();
+            if (SamplePosition && NavMesh.SamplePosition(destination, out var hit, SampleDistance, NavMesh.AllAreas))
+                destination = hit.position;
+            findPath = NavMesh.CalculatePath(src, destination, NavMesh.AllAreas, navMeshPath);
         }
     }
 }
