@@ -64,7 +64,7 @@ namespace FrameworkNs.UtilitiesNs
 		{
 			if (monoProxy != null)
 				return;
-			if (owner == null || owner is Object owner1 && !owner1)
+			if (owner == null || owner is Object ownerObject && !ownerObject)
 				return;
 			if (monoProxies.TryGetValue(owner, out monoProxy) && monoProxy)
 				return;
