@@ -59,8 +59,7 @@ namespace FrameworkNs.UtilitiesNs
 				reg.Close();
 				if (str is T)
 				{
-					var _value = (T)str;
-					value = _value;
+					value = (T)str;
 					return true;
 				}
 
@@ -69,8 +68,7 @@ namespace FrameworkNs.UtilitiesNs
 					var object_value = Convert.ChangeType(str, typeof(T));
 					if (object_value is T)
 					{
-						var _value = (T)object_value;
-						value = _value;
+						value = (T)object_value;
 						return true;
 					}
 				}
