@@ -55,20 +55,20 @@ namespace FrameworkNs.UtilitiesNs
 			var reg = Registry.CurrentUser.OpenSubKey(key, true);
 			if (reg != null)
 			{
-				var str = reg.GetValue(prop);
+				var storedValue = reg.GetValue(prop);
 				reg.Close();
-				if (str is T)
+				if (storedValue is T)
 				{
-					value = (T)str;
+					value = (T)storedValue;
 					return true;
 				}
 
 				try
 				{
-					var object_value = Convert.ChangeType(str, typeof(T));
-					if (object_value is T)
+					var convertedValue = Convert.ChangeType(storedValue, typeof(T));
+					if (convertedValue is T)
 					{
-						value = (T)object_value;
+						value = (T)convertedValue;
 						return true;
 					}
 				}
