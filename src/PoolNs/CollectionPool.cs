@@ -29,12 +29,10 @@ namespace FrameworkNs.PoolNs
 
                 if (obj == null) obj = new T();
 
-                var t = obj as T;
+                if (obj.Count > 0)
+                    InternalCollectionContainer<T>.Instance.ClearCollection(obj);
 
-                if (t.Count > 0)
-                    InternalCollectionContainer<T>.Instance.ClearCollection(t);
-
-                return t;
+                return obj;
             }
             else
             {
