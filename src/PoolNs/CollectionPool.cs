@@ -25,14 +25,14 @@ namespace FrameworkNs.PoolNs
         {
             if (InternalCollectionContainer<T>.HasInstance && InternalCollectionContainer<T>.Instance.Pool.Count > 0)
             {
-                var obj = InternalCollectionContainer<T>.Instance.Pool.Dequeue();
+                var collection = InternalCollectionContainer<T>.Instance.Pool.Dequeue();
 
-                if (obj == null) obj = new T();
+                if (collection == null) collection = new T();
 
-                if (obj.Count > 0)
-                    InternalCollectionContainer<T>.Instance.ClearCollection(obj);
+                if (collection.Count > 0)
+                    InternalCollectionContainer<T>.Instance.ClearCollection(collection);
 
-                return obj;
+                return collection;
             }
             else
             {
@@ -378,12 +378,12 @@ namespace FrameworkNs.PoolNs
         {
             if (InternalCollectionContainer<HashSet<TElement>>.HasInstance && InternalCollectionContainer<HashSet<TElement>>.Instance.Pool.Count > 0)
             {
-                HashSet<TElement> h = InternalCollectionContainer<HashSet<TElement>>.Instance.Pool.Dequeue();
+                HashSet<TElement> hashSet = InternalCollectionContainer<HashSet<TElement>>.Instance.Pool.Dequeue();
 
-                if (h.Count > 0)
-                    InternalCollectionContainer<HashSet<TElement>>.Instance.ClearCollection(h);
+                if (hashSet.Count > 0)
+                    InternalCollectionContainer<HashSet<TElement>>.Instance.ClearCollection(hashSet);
 
-                return h;
+                return hashSet;
             }
             else
             {
