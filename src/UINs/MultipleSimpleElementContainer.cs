@@ -56,19 +56,15 @@ namespace FrameworkNs.UINs
                     group.states[key] = state;
                 }
 
-                var element = state.Container.TakeElement(state.Index++);
-                return element;
+                return state.Container.TakeElement(state.Index++);
             }
 
             public void Dispose()
             {
-                var containerState = default(State);
                 foreach (var (key, state) in this.group.states)
                 {
-                    containerState = state;
-
-                    containerState.Container?.HideAll(containerState.Index);
-                    containerState.Index = 0;
+                    state.Container?.HideAll(state.Index);
+                    state.Index = 0;
                 }
 
                 group = null;
