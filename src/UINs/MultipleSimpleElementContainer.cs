@@ -40,20 +40,20 @@ namespace FrameworkNs.UINs
 
         public struct InitElementScope : System.IDisposable
         {
-            private MultipleSimpleElementContainer<TKey, TElement> group;
+            private MultipleSimpleElementContainer<TKey, TElement> container;
 
             public InitElementScope(MultipleSimpleElementContainer<TKey, TElement> container)
             {
-                this.group = container;
+                this.container = container;
             }
 
             public TElement TakeOne(TKey key)
             {
-                if (!group.states.TryGetValue(key, out var state))
+                if (!container.states.TryGetValue(key, out var state))
                 {
                     state = new State();
-                    state.Container = group.CreateElementContainer(key);
-                    group.states[key] = state;
+                    state.Container = container.CreateElementContainer(key);
+                    container.states[key] = state;
                 }
 
                 return state.Container.TakeElement(state.Index++);
@@ -61,13 +61,13 @@ namespace FrameworkNs.UINs
 
             public void Dispose()
             {
-                foreach (var (key, state) in this.group.states)
+                foreach (var (key, state) in this.container.states)
                 {
                     state.Container?.HideAll(state.Index);
                     state.Index = 0;
                 }
 
-                group = null;
+                container = null;
             }
         }
     }
