@@ -37,8 +37,7 @@ namespace FrameworkNs.UINs
                 if (string.IsNullOrEmpty(textForLocail.Key) || !textForLocail.Text)
                     continue;
 
-                var te = textForLocail.Text;
-                te.text = Framework.I18nMgr.GetText(textForLocail.Key, textForLocail.DefaultValue);
+                textForLocail.Text.text = Framework.I18nMgr.GetText(textForLocail.Key, textForLocail.DefaultValue);
             }
             
             foreach (var element in elements)
@@ -48,8 +47,7 @@ namespace FrameworkNs.UINs
                     continue;
                 }
 
-                var te = element.Text;
-                te.text = Framework.I18nMgr.GetText(element.Key, element.DefaultValue);
+                element.Text.text = Framework.I18nMgr.GetText(element.Key, element.DefaultValue);
             }
             OnTextReplaced?.Invoke();
         }

@@ -26,8 +26,7 @@ namespace FrameworkNs.UINs
                 if (string.IsNullOrEmpty(textForLocail.Key) || !textForLocail.Text)
                     continue;
 
-                var te = textForLocail.Text;
-                te.text = Framework.I18nMgr.GetText(textForLocail.Key, textForLocail.DefaultValue);
+                textForLocail.Text.text = Framework.I18nMgr.GetText(textForLocail.Key, textForLocail.DefaultValue);
             }
         }
 
