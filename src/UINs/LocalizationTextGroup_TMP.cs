@@ -33,11 +33,11 @@ namespace FrameworkNs.UINs
             base.OnLanguageChanged();
             for (int i = 0; i < textElements.Count; i++)
             {
-                TextElement textForLocail = textElements[i];
-                if (string.IsNullOrEmpty(textForLocail.Key) || !textForLocail.Text)
+                TextElement textElement = textElements[i];
+                if (string.IsNullOrEmpty(textElement.Key) || !textElement.Text)
                     continue;
 
-                textForLocail.Text.text = Framework.I18nMgr.GetText(textForLocail.Key, textForLocail.DefaultValue);
+                textElement.Text.text = Framework.I18nMgr.GetText(textElement.Key, textElement.DefaultValue);
             }
             
             foreach (var element in elements)
