@@ -153,10 +153,10 @@ namespace FrameworkNs.UtilitiesNs
 		/// </summary>
 		public bool CleanSetRawValue(T value)
 		{
-			var t = Value;
+			var oldValue = Value;
 			items.Clear();
 			rawValue = value;
-			if (Equals(t, rawValue))
+			if (Equals(oldValue, rawValue))
 				return false;
 			OnValueChanged?.Invoke(value);
 			return true;
@@ -297,11 +297,11 @@ namespace FrameworkNs.UtilitiesNs
 		/// </summary>
 		public bool CleanSetRawValue(T value)
 		{
-			var t = Value;
+			var oldValue = Value;
 			overrideOwner = null;
 			overrideValue = default;
 			rawValue = value;
-			if (Equals(t, rawValue))
+			if (Equals(oldValue, rawValue))
 				return false;
 			OnValueChanged?.Invoke(value);
 			return true;
