@@ -132,16 +132,16 @@ namespace FrameworkNs.UtilitiesNs
             switch (axis)
             {
                 case 0:
-                    float offset1 = Mathf.Abs(relativePos[axis]);
-                    fromBothside.x = Mathf.Clamp01(offset1 / maxOffset);
-                    offset1 = Mathf.Abs(relativePos[axis]) - (viewportSize[axis] - targetSize[axis]);
-                    fromBothside.y = Mathf.Clamp01(offset1 / maxOffset);
+                    float offsetX = Mathf.Abs(relativePos[axis]);
+                    fromBothside.x = Mathf.Clamp01(offsetX / maxOffset);
+                    offsetX = Mathf.Abs(relativePos[axis]) - (viewportSize[axis] - targetSize[axis]);
+                    fromBothside.y = Mathf.Clamp01(offsetX / maxOffset);
                     break;
                 case 1:
-                    float offset2 = Mathf.Abs(relativePos[axis] + targetSize[axis]);
-                    fromBothside.x = Mathf.Clamp01(1 - offset2 / maxOffset);
-                    offset2 = Mathf.Abs(relativePos[axis] + targetSize[axis]) - (viewportSize[axis] - targetSize[axis]);
-                    fromBothside.y = Mathf.Clamp01(1 - offset2 / maxOffset);
+                    float offsetY = Mathf.Abs(relativePos[axis] + targetSize[axis]);
+                    fromBothside.x = Mathf.Clamp01(1 - offsetY / maxOffset);
+                    offsetY = Mathf.Abs(relativePos[axis] + targetSize[axis]) - (viewportSize[axis] - targetSize[axis]);
+                    fromBothside.y = Mathf.Clamp01(1 - offsetY / maxOffset);
                     break;
             }
             return fromBothside;
