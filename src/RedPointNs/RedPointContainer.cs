@@ -163,7 +163,7 @@ namespace FrameworkNs.RedPointNs
                 return null;
 
             this.redPointHolderGroups[fullNames] = group;
-            group.OnPointChanged += onPointChanged;;
+            group.OnPointChanged += onPointChanged;
             return group;
         }
 
