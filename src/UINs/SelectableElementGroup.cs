@@ -21,12 +21,12 @@ namespace FrameworkNs.UINs
                 selectableElement.UpdateState(true);
                 return;
             }
-            bool v = !selectableElement.IsSelect;
+            bool isSelect = !selectableElement.IsSelect;
             for (int i = 0; i < selectableElements.Count; i++)
             {
                 if (selectableElements[i] == selectableElement)
                 {
-                    selectableElements[i].UpdateState(v);
+                    selectableElements[i].UpdateState(isSelect);
                 }
                 else
                 {
