@@ -49,13 +49,13 @@ namespace FrameworkNs.UINs
             if (materials == null) return;
             if (this.graphics.Count <= 0) return;
 
-            Material v = materials.GetValue(state);
-            bool resetToDefault = v == null;
+            Material material = materials.GetValue(state);
+            bool resetToDefault = material == null;
             foreach (var item in this.graphics)
             {
                 if (item.Graphic)
                 {
-                    item.Graphic.material = resetToDefault ? item.DefaultMaterial : v;
+                    item.Graphic.material = resetToDefault ? item.DefaultMaterial : material;
                 }
             }
         }
