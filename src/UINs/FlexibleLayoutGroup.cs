@@ -92,7 +92,7 @@ namespace FrameworkNs.UINs
 
                     float width    = rectT.sizeDelta.x;
                     float posX     = startWidth;
-                    float posY     = startHeight + (spacing[1] + cellHeight) * rowInfoIndex;
+                    float posY     = startHeight + (spacing.y + cellHeight) * rowInfoIndex;
                     //计算下一个列坐标
                     startWidth += width + spacing.x;
 
