@@ -112,8 +112,7 @@ namespace FrameworkNs.UINs
 
             float groupWidth = rectTransform.rect.size.x - padding.horizontal;
 
-            RowInfo info;
-            info = new RowInfo();
+            RowInfo info = new RowInfo();
 
             for (int i = 0; i < childrenCount; i++)
             {
