@@ -438,20 +438,20 @@ namespace FrameworkNs.PoolNs
             if (dict == null || dict.Count <= 0)
                 return;
 
-            var temp = CollectionPool.GetCollection<List<TKey>>();
+            var nullValueKeys = CollectionPool.GetCollection<List<TKey>>();
 
             foreach (var item in dict)
             {
                 if (item.Value == null)
-                    temp.Add(item.Key);
+                    nullValueKeys.Add(item.Key);
             }
 
-            for (int i = 0; i < temp.Count; i++)
+            for (int i = 0; i < nullValueKeys.Count; i++)
             {
-                dict.Remove(temp[i]);
+                dict.Remove(nullValueKeys[i]);
             }
 
-            CollectionPool.Recycle(temp);
+            CollectionPool.Recycle(nullValueKeys);
         }
 
         public static HashSet<T> ToPoolHashSet<T>(this IEnumerable<T> enumerable)
