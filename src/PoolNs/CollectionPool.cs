@@ -25,16 +25,14 @@ namespace FrameworkNs.PoolNs
         {
             if (InternalCollectionContainer<T>.HasInstance && InternalCollectionContainer<T>.Instance.Pool.Count > 0)
             {
-                var obj = InternalCollectionContainer<T>.Instance.Pool.Dequeue();
+                var collection = InternalCollectionContainer<T>.Instance.Pool.Dequeue();
 
-                if (obj == null) obj = new T();
+                if (collection == null) collection = new T();
 
-                var t = obj as T;
+                if (collection.Count > 0)
+                    InternalCollectionContainer<T>.Instance.ClearCollection(collection);
 
-                if (t.Count > 0)
-                    InternalCollectionContainer<T>.Instance.ClearCollection(t);
-
-                return t;
+                return collection;
             }
             else
             {
@@ -380,12 +378,12 @@ namespace FrameworkNs.PoolNs
         {
             if (InternalCollectionContainer<HashSet<TElement>>.HasInstance && InternalCollectionContainer<HashSet<TElement>>.Instance.Pool.Count > 0)
             {
-                HashSet<TElement> h = InternalCollectionContainer<HashSet<TElement>>.Instance.Pool.Dequeue();
+                HashSet<TElement> hashSet = InternalCollectionContainer<HashSet<TElement>>.Instance.Pool.Dequeue();
 
-                if (h.Count > 0)
-                    InternalCollectionContainer<HashSet<TElement>>.Instance.ClearCollection(h);
+                if (hashSet.Count > 0)
+                    InternalCollectionContainer<HashSet<TElement>>.Instance.ClearCollection(hashSet);
 
-                return h;
+                return hashSet;
             }
             else
             {
@@ -440,20 +438,20 @@ namespace FrameworkNs.PoolNs
             if (dict == null || dict.Count <= 0)
                 return;
 
-            var temp = CollectionPool.GetCollection<List<TKey>>();
+            var nullValueKeys = CollectionPool.GetCollection<List<TKey>>();
 
             foreach (var item in dict)
             {
                 if (item.Value == null)
-                    temp.Add(item.Key);
+                    nullValueKeys.Add(item.Key);
             }
 
-            for (int i = 0; i < temp.Count; i++)
+            for (int i = 0; i < nullValueKeys.Count; i++)
             {
-                dict.Remove(temp[i]);
+                dict.Remove(nullValueKeys[i]);
             }
 
-            CollectionPool.Recycle(temp);
+            CollectionPool.Recycle(nullValueKeys);
         }
 
         public static HashSet<T> ToPoolHashSet<T>(this IEnumerable<T> enumerable)

@@ -33,12 +33,11 @@ namespace FrameworkNs.UINs
             base.OnLanguageChanged();
             for (int i = 0; i < textElements.Count; i++)
             {
-                TextElement textForLocail = textElements[i];
-                if (string.IsNullOrEmpty(textForLocail.Key) || !textForLocail.Text)
+                TextElement textElement = textElements[i];
+                if (string.IsNullOrEmpty(textElement.Key) || !textElement.Text)
                     continue;
 
-                var te = textForLocail.Text;
-                te.text = Framework.I18nMgr.GetText(textForLocail.Key, textForLocail.DefaultValue);
+                textElement.Text.text = Framework.I18nMgr.GetText(textElement.Key, textElement.DefaultValue);
             }
             
             foreach (var element in elements)
@@ -48,8 +47,7 @@ namespace FrameworkNs.UINs
                     continue;
                 }
 
-                var te = element.Text;
-                te.text = Framework.I18nMgr.GetText(element.Key, element.DefaultValue);
+                element.Text.text = Framework.I18nMgr.GetText(element.Key, element.DefaultValue);
             }
             OnTextReplaced?.Invoke();
         }
