@@ -74,9 +74,9 @@ namespace FrameworkNs.ArchiveNs
             }
         }
 
-        public static ArchiveDataType GetArchiveDataTypeByExtension(string expression)
+        public static ArchiveDataType GetArchiveDataTypeByExtension(string extension)
         {
-            switch (expression)
+            switch (extension)
             {
                 case ".bytes":
                     return ArchiveDataType.Bytes;
