@@ -35,11 +35,11 @@ namespace FrameworkNs.ArchiveNs
             for (int i = 0; i < directories.Length; i++)
             {
                 string directory = directories[i];
-                DataBlockGroup dataBlock = new DataBlockGroup(Path.GetFileName(directory));
-                PreloadArchiveDatas(directory, dataBlock, preloadArchiveDataTypes);
-                if (dataBlock.HasDataBlock())
+                DataBlockGroup dataBlockGroup = new DataBlockGroup(Path.GetFileName(directory));
+                PreloadArchiveDatas(directory, dataBlockGroup, preloadArchiveDataTypes);
+                if (dataBlockGroup.HasDataBlock())
                 {
-                    yield return dataBlock;
+                    yield return dataBlockGroup;
                 }
             }
         }
@@ -62,9 +62,9 @@ namespace FrameworkNs.ArchiveNs
                     case ArchiveDataType.Unknown:
                         continue;
                 }
-                string tmpFile = file[startIndex..];
-                string archiveDataIdentity = tmpFile[..tmpFile.LastIndexOf('.')].Replace('\\', '.');
-                string filePath = Path.Combine(directory, tmpFile);
+                string relativePath = file[startIndex..];
+                string archiveDataIdentity = relativePath[..relativePath.LastIndexOf('.')].Replace('\\', '.');
+                string filePath = Path.Combine(directory, relativePath);
                 byte[] byteArray;
                 try
                 {
@@ -117,11 +117,11 @@ namespace FrameworkNs.ArchiveNs
                 return false;
             }
             string extension = ArchiveUtility.GetExtensionByArchiveDataType(archiveDataType);
-            string tmpFile = archiveDataIdentity.Replace('.', '\\') + extension;
+            string relativePath = archiveDataIdentity.Replace('.', '\\') + extension;
             byte[] byteArray;
             try
             {
-                byteArray = archiveFileAccessor.LoadFileBytes(Path.Combine(directory, tmpFile));
+                byteArray = archiveFileAccessor.LoadFileBytes(Path.Combine(directory, relativePath));
             }
             catch (Exception e)
             {
@@ -148,8 +148,8 @@ namespace FrameworkNs.ArchiveNs
                     try
                     {
                         string extension = ArchiveUtility.GetExtensionByArchiveDataType(dataBlock.ArchiveDataType);
-                        string tmpFile = dataBlock.ArchiveDataIdentity.Replace('.', '\\') + extension;
-                        string tmpFile0 = Path.Combine(dataBlockGroup.ArchiveUniqueName, tmpFile);
+                        string relativePath = dataBlock.ArchiveDataIdentity.Replace('.', '\\') + extension;
+                        string tmpFile0 = Path.Combine(dataBlockGroup.ArchiveUniqueName, relativePath);
                         archiveFileAccessor.WriteFile(tmpFile0, buffer);
                     }
                     catch (Exception e)
