@@ -149,8 +149,7 @@ namespace FrameworkNs.ArchiveNs
                     {
                         string extension = ArchiveUtility.GetExtensionByArchiveDataType(dataBlock.ArchiveDataType);
                         string relativePath = dataBlock.ArchiveDataIdentity.Replace('.', '\\') + extension;
-                        string tmpFile0 = Path.Combine(dataBlockGroup.ArchiveUniqueName, relativePath);
-                        archiveFileAccessor.WriteFile(tmpFile0, buffer);
+                        archiveFileAccessor.WriteFile(Path.Combine(dataBlockGroup.ArchiveUniqueName, relativePath), buffer);
                     }
                     catch (Exception e)
                     {
