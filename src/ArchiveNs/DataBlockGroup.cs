@@ -94,9 +94,9 @@ namespace FrameworkNs.ArchiveNs
                     }
                 }
             }
-            string archiveDataIdentity0 = archiveDataIdentities[0];
-            DataBlock dataBlock = new DataBlock(archiveDataIdentity0, data.DataType);
-            dataBlockDict[archiveDataIdentity0] = dataBlock;
+            string firstArchiveDataIdentity = archiveDataIdentities[0];
+            DataBlock dataBlock = new DataBlock(firstArchiveDataIdentity, data.DataType);
+            dataBlockDict[firstArchiveDataIdentity] = dataBlock;
             return data;
         }
 
@@ -122,11 +122,11 @@ namespace FrameworkNs.ArchiveNs
             {
                 if (item.ArchiveData != null)
                 {
-                    string archiveDataIdentity0 = item.ArchiveDataIdentities[0];
-                    if (!dataBlocks.TryGetValue(archiveDataIdentity0, out DataBlock dataBlock))
+                    string firstArchiveDataIdentity = item.ArchiveDataIdentities[0];
+                    if (!dataBlocks.TryGetValue(firstArchiveDataIdentity, out DataBlock dataBlock))
                     {
-                        dataBlock = new DataBlock(archiveDataIdentity0, item.ArchiveData.DataType);
-                        dataBlocks[archiveDataIdentity0] = dataBlock;
+                        dataBlock = new DataBlock(firstArchiveDataIdentity, item.ArchiveData.DataType);
+                        dataBlocks[firstArchiveDataIdentity] = dataBlock;
                     }
                     byte[] datas = null;
                     try
@@ -170,9 +170,9 @@ namespace FrameworkNs.ArchiveNs
             {
                 if (match(item.ArchiveData))
                 {
-                    foreach (var data in item.ArchiveDataIdentities)
+                    foreach (var archiveDataIdentity in item.ArchiveDataIdentities)
                     {
-                        dataBlockDict.Remove(data);
+                        dataBlockDict.Remove(archiveDataIdentity);
                     }
                 }
             }
