@@ -94,19 +94,17 @@ namespace FrameworkNs.ArchiveNs
         public Archive CreateNewArchive(string archiveName)
         {
             DateTime dateTime = DateTime.Now;
-            long dateTimeTmp = dateTime.Ticks;
             DataBlockGroup dataBlockGroup = new DataBlockGroup(archiveName);
             InternalArchiveInfo archiveInfo = new InternalArchiveInfo();
             archiveInfo.Init(dataBlockGroup, null);
             InternalBasicArchiveData basicArchiveData = archiveInfo.GetInfoData<InternalBasicArchiveData>();
-            basicArchiveData.CreateTime = dateTimeTmp;
+            basicArchiveData.CreateTime = dateTime.Ticks;
             basicArchiveData.IsAutoSave = false;
             basicArchiveData.Version = version;
             basicArchiveData.GameVersion = UnityEngine.Application.version;
             basicArchiveData.IsEditor = UnityEngine.Application.isEditor;
 
-            InternalArchive archive = new InternalArchive(archiveInfo);
-            return archive;
+            return new InternalArchive(archiveInfo);
         }
 
         public ArchiveAsyncOperate LoadArchiveAsync(IArchiveInfo archiveInfo, Action<Archive> callback)
