@@ -116,8 +116,7 @@ namespace FrameworkNs.ArchiveNs
         {
             try
             {
-                var fd = archiveData.SaveToBytes();
-                archiveData.ReadBytes(fd);
+                archiveData.ReadBytes(archiveData.SaveToBytes());
             }
             catch (Exception e)
             {
