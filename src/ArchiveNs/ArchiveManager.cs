@@ -200,7 +200,7 @@ namespace FrameworkNs.ArchiveNs
 
         public void SaveAsArchive(Archive archive, string archiveName)
         {
-            IArchiveInfo overrideArchiveInfo = archiveInfos.FirstOrDefault(tmp => tmp.FullName == archiveName);
+            IArchiveInfo overrideArchiveInfo = archiveInfos.FirstOrDefault(archiveInfo => archiveInfo.FullName == archiveName);
             if (overrideArchiveInfo != null)
             {
                 SaveAsArchive(archive, overrideArchiveInfo);
@@ -248,17 +248,17 @@ namespace FrameworkNs.ArchiveNs
             {
                 return null;
             }
-            IArchiveInfo tmpArchvieInfo = null;
-            long tmpTime = 0;
+            IArchiveInfo latestArchiveInfo = null;
+            long latestSaveTime = 0;
             foreach (var archiveInfo in archiveInfos)
             {
-                if (archiveInfo.SaveTime > tmpTime)
+                if (archiveInfo.SaveTime > latestSaveTime)
                 {
-                    tmpTime = archiveInfo.SaveTime;
-                    tmpArchvieInfo = archiveInfo;
+                    latestSaveTime = archiveInfo.SaveTime;
+                    latestArchiveInfo = archiveInfo;
                 }
             }
-            return tmpArchvieInfo;
+            return latestArchiveInfo;
         }
     }
 }
