@@ -58,10 +58,10 @@ namespace FrameworkNs.ArchiveNs
                     asyncOperate.SetProgress((float)i / tempReaders.Count);
                     try
                     {
-                        foreach (var item in reader.ReadAllDataBlockGroup(readPreloadArchiveDataTypes))
+                        foreach (var dataBlockGroup in reader.ReadAllDataBlockGroup(readPreloadArchiveDataTypes))
                         {
                             InternalArchiveInfo archiveInfo = new InternalArchiveInfo();
-                            archiveInfo.Init(item, reader);
+                            archiveInfo.Init(dataBlockGroup, reader);
                             try
                             {
                                 if (tempArchiveInfoDict.TryGetValue(archiveInfo.FullName, out InternalArchiveInfo preArchiveInfo))
