@@ -339,13 +339,13 @@ namespace FrameworkNs.LocalizationNs
             {
                 var content = File.ReadAllText(file);
                 if(string.IsNullOrEmpty(content))return;
-                var obj = JsonUtil.FromJson<List<string>>(content);
-                if (obj != null)
+                var fileKeys = JsonUtil.FromJson<List<string>>(content);
+                if (fileKeys != null)
                 {
-                    for (int i = 0; i < obj.Count; i++)
+                    for (int i = 0; i < fileKeys.Count; i++)
                     {
-                        if(string.IsNullOrEmpty(obj[i]))continue;
-                        keys.Add(obj[i]);
+                        if(string.IsNullOrEmpty(fileKeys[i]))continue;
+                        keys.Add(fileKeys[i]);
                     }
                 }
             }
@@ -371,8 +371,8 @@ namespace FrameworkNs.LocalizationNs
                 try
                 {
                     if(!File.Exists(file))continue;
-                    var obj        = JsonUtil.FromJson<Dictionary<string, string>>(File.ReadAllText(file, Encoding.UTF8));
-                    foreach (var (key, value) in obj)
+                    var texts      = JsonUtil.FromJson<Dictionary<string, string>>(File.ReadAllText(file, Encoding.UTF8));
+                    foreach (var (key, value) in texts)
                     {
                         if (!string.IsNullOrEmpty(value))
                         {
@@ -436,8 +436,8 @@ namespace FrameworkNs.LocalizationNs
             languageInfo = info;
             try
             {
-                var obj        = JsonUtil.FromJson<Dictionary<string, string>>(File.ReadAllText(filePath, Encoding.UTF8));
-                foreach (var (key, value) in obj)
+                var texts      = JsonUtil.FromJson<Dictionary<string, string>>(File.ReadAllText(filePath, Encoding.UTF8));
+                foreach (var (key, value) in texts)
                 {
                     if (!string.IsNullOrEmpty(value))
                     {
