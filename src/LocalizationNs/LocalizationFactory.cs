@@ -252,11 +252,8 @@ namespace FrameworkNs.LocalizationNs
                 }
             }
 
-            foreach (var (key, value) in scope.Collection)
+            foreach (var (info, iniFile) in scope.Collection)
             {
-                var info    = key;
-                var iniFile = value;
-
                 if (!languageInfos.TryGetValue(info, out var languageInfo))
                 {
                     languageInfo         = new LanguageInfo(info);
