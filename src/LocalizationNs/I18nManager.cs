@@ -81,8 +81,7 @@ namespace FrameworkNs.LocalizationNs
                 return;
             }
 
-            var newLocalization = this.localizationFactory.CreateProduct(language);
-            this.l10n = newLocalization;
+            this.l10n = this.localizationFactory.CreateProduct(language);
             this.currentLanguage = language;
             this.runtimeVersion++;
             this.OnLanguageChanged?.Invoke(language);
