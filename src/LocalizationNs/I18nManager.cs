@@ -104,7 +104,7 @@ namespace FrameworkNs.LocalizationNs
             };
             foreach (var name in defaultLanguageNames)
             {
-                if (TryGetSupportedSystemLanguage(new Language(name), out var l)) return l;
+                if (TryGetSupportedSystemLanguage(new Language(name), out var supportedLanguage)) return supportedLanguage;
             }
 
             return SupportedLanguageInfos.First().Language;
