@@ -513,14 +513,14 @@ namespace FrameworkNs.LocalizationNs
             return defaultIsRTL;
         }
 
-        public bool TryParseInt(string str, out int num)
+        public bool TryParseInt(string text, out int value)
         {
             var l10n = this.l10n ?? this.localizationFactory.Fallback;
-            if(l10n != null && l10n.TryParseInt(str, out num))
+            if(l10n != null && l10n.TryParseInt(text, out value))
             {
                 return true;
             }
-            num = 0;
+            value = 0;
             return false;
         }
 
