@@ -108,7 +108,7 @@ namespace FrameworkNs.AssetNs
             }
         }
 
-        #region IEnumeratorׯ
+        #region IEnumerator
 
         T IEnumerator<T>.Current => asset;
 
