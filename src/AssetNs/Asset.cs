@@ -50,15 +50,15 @@ namespace FrameworkNs.AssetNs
             assetAsyncOperation.AddCallback(OnLoadCompleted);
             if (onCompleted != null)
             {
-                assetAsyncOperation.AddCallback(tmp => { onCompleted(tmp.Asset); });
+                assetAsyncOperation.AddCallback(operate => { onCompleted(operate.Asset); });
             }
 
             return assetAsyncOperation;
         }
 
-        private void OnLoadCompleted(AssetAsyncOperate<T> assetasyncoperation)
+        private void OnLoadCompleted(AssetAsyncOperate<T> assetAsyncOperate)
         {
-            value = assetasyncoperation.Asset;
+            value = assetAsyncOperate.Asset;
             isload = true;
         }
 

@@ -65,7 +65,7 @@ namespace FrameworkNs.AssetNs
             var assetAsyncOperate = this.LoadAssetAsync<T>(path);
             if (callback != null)
             {
-                assetAsyncOperate.AddCallback((tmp) => callback?.Invoke(tmp.Asset));
+                assetAsyncOperate.AddCallback((operate) => callback?.Invoke(operate.Asset));
             }
 
             return assetAsyncOperate;
