@@ -18,8 +18,7 @@ namespace FrameworkNs.ChannelNs
         {
             get
             {
-                IChannel tmp = current;
-                return tmp != null && tmp.IsSetup;
+                return current != null && current.IsSetup;
             }
         }
 
