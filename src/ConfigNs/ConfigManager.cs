@@ -35,9 +35,9 @@ namespace FrameworkNs.ConfigNs
             configDict[config.GetType()] = config;
             try
             {
-                if (config is ILoadableConfig configInitialize)
+                if (config is ILoadableConfig loadableConfig)
                 {
-                    configInitialize.OnLoad();
+                    loadableConfig.OnLoad();
                 }
             }
             catch (Exception e)
