@@ -78,8 +78,7 @@ namespace FrameworkNs.SerializtionNS.SNVNs
         {
             foreach (var (name, snv) in this.snvDict)
             {
-                var snvItem = snv.WriteToSNVItem();
-                this.snvItemDict[name] = snvItem;
+                this.snvItemDict[name] = snv.WriteToSNVItem();
             }
         }
     }

@@ -14,8 +14,7 @@ namespace FrameworkNs.SerializtionNS.SNVNs
                 snvItemMap = new Dictionary<string, SNVItem>();
             }
 
-            var snvGroup = new SNVGroup(snvItemMap);
-            return snvGroup;
+            return new SNVGroup(snvItemMap);
         }
 
         public static string ToString(SNVGroup snvGroup)
