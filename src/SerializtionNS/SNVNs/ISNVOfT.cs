@@ -7,7 +7,7 @@ namespace FrameworkNs.SerializtionNS.SNVNs
         Type ISNV.ValueType => typeof(T);
 
         T GetValue();
-        void SetValue(T obj);
+        void SetValue(T value);
 
         object ISNV.GetObject()
         {

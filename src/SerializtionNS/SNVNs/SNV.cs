@@ -24,9 +24,9 @@ namespace FrameworkNs.SerializtionNS.SNVNs
             return this.value;
         }
 
-        public void SetValue(T obj)
+        public void SetValue(T value)
         {
-            this.value = obj;
+            this.value = value;
         }
 
         public void ReadFromSNVItem(SNVItem snvItem)
