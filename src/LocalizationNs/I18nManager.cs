@@ -404,14 +404,14 @@ namespace FrameworkNs.LocalizationNs
             private readonly Func<string[]> factory;
             private readonly I18nManager i18NManager;
 
-            private ulong runtimeIndex;
+            private ulong runtimeVersion;
             public string this[int index]
             {
                 get
                 {
-                    if (this.runtimeIndex != this.i18NManager.runtimeVersion)
+                    if (this.runtimeVersion != this.i18NManager.runtimeVersion)
                     {
-                        this.runtimeIndex = this.i18NManager.runtimeVersion;
+                        this.runtimeVersion = this.i18NManager.runtimeVersion;
                         this.array = this.factory.Invoke();
                     }
 
@@ -426,9 +426,9 @@ namespace FrameworkNs.LocalizationNs
             {
                 get
                 {
-                    if (this.runtimeIndex != this.i18NManager.runtimeVersion)
+                    if (this.runtimeVersion != this.i18NManager.runtimeVersion)
                     {
-                        this.runtimeIndex = this.i18NManager.runtimeVersion;
+                        this.runtimeVersion = this.i18NManager.runtimeVersion;
                         this.array = this.factory.Invoke();
                     }
 
@@ -443,7 +443,7 @@ namespace FrameworkNs.LocalizationNs
                 this.factory = factory;
                 this.i18NManager = i18NManager;
                 this.array = this.factory.Invoke();
-                this.runtimeIndex = i18NManager.runtimeVersion;
+                this.runtimeVersion = i18NManager.runtimeVersion;
             }
         }
         private class I18nTextDict<TKey> : II18nTextDict<TKey>
@@ -451,14 +451,14 @@ namespace FrameworkNs.LocalizationNs
             private readonly Func<Dictionary<TKey, string>> factory;
             private readonly I18nManager i18NManager;
 
-            private ulong runtimeIndex;
+            private ulong runtimeVersion;
             public string this[TKey key]
             {
                 get
                 {
-                    if (this.runtimeIndex != this.i18NManager.runtimeVersion)
+                    if (this.runtimeVersion != this.i18NManager.runtimeVersion)
                     {
-                        this.runtimeIndex = this.i18NManager.runtimeVersion;
+                        this.runtimeVersion = this.i18NManager.runtimeVersion;
                         this.dict = this.factory.Invoke();
                     }
 
@@ -470,9 +470,9 @@ namespace FrameworkNs.LocalizationNs
             {
                 get
                 {
-                    if (this.runtimeIndex != this.i18NManager.runtimeVersion)
+                    if (this.runtimeVersion != this.i18NManager.runtimeVersion)
                     {
-                        this.runtimeIndex = this.i18NManager.runtimeVersion;
+                        this.runtimeVersion = this.i18NManager.runtimeVersion;
                         this.dict = this.factory.Invoke();
                     }
 
@@ -487,7 +487,7 @@ namespace FrameworkNs.LocalizationNs
                 this.factory = factory;
                 this.i18NManager = i18NManager;
                 this.dict = this.factory.Invoke();
-                this.runtimeIndex = i18NManager.runtimeVersion;
+                this.runtimeVersion = i18NManager.runtimeVersion;
             }
         }
 
