@@ -74,9 +74,9 @@ namespace FrameworkNs.ArchiveNs
             }
         }
 
-        public static ArchiveDataType GetArchiveDataTypeByExtension(string expression)
+        public static ArchiveDataType GetArchiveDataTypeByExtension(string extension)
         {
-            switch (expression)
+            switch (extension)
             {
                 case ".bytes":
                     return ArchiveDataType.Bytes;
@@ -116,8 +116,7 @@ namespace FrameworkNs.ArchiveNs
         {
             try
             {
-                var fd = archiveData.SaveToBytes();
-                archiveData.ReadBytes(fd);
+                archiveData.ReadBytes(archiveData.SaveToBytes());
             }
             catch (Exception e)
             {

@@ -81,8 +81,7 @@ namespace FrameworkNs.LocalizationNs
                 return;
             }
 
-            var newLocalization = this.localizationFactory.CreateProduct(language);
-            this.l10n = newLocalization;
+            this.l10n = this.localizationFactory.CreateProduct(language);
             this.currentLanguage = language;
             this.runtimeVersion++;
             this.OnLanguageChanged?.Invoke(language);
@@ -105,7 +104,7 @@ namespace FrameworkNs.LocalizationNs
             };
             foreach (var name in defaultLanguageNames)
             {
-                if (TryGetSupportedSystemLanguage(new Language(name), out var l)) return l;
+                if (TryGetSupportedSystemLanguage(new Language(name), out var supportedLanguage)) return supportedLanguage;
             }
 
             return SupportedLanguageInfos.First().Language;
@@ -405,14 +404,14 @@ namespace FrameworkNs.LocalizationNs
             private readonly Func<string[]> factory;
             private readonly I18nManager i18NManager;
 
-            private ulong runtimeIndex;
+            private ulong runtimeVersion;
             public string this[int index]
             {
                 get
                 {
-                    if (this.runtimeIndex != this.i18NManager.runtimeVersion)
+                    if (this.runtimeVersion != this.i18NManager.runtimeVersion)
                     {
-                        this.runtimeIndex = this.i18NManager.runtimeVersion;
+                        this.runtimeVersion = this.i18NManager.runtimeVersion;
                         this.array = this.factory.Invoke();
                     }
 
@@ -427,9 +426,9 @@ namespace FrameworkNs.LocalizationNs
             {
                 get
                 {
-                    if (this.runtimeIndex != this.i18NManager.runtimeVersion)
+                    if (this.runtimeVersion != this.i18NManager.runtimeVersion)
                     {
-                        this.runtimeIndex = this.i18NManager.runtimeVersion;
+                        this.runtimeVersion = this.i18NManager.runtimeVersion;
                         this.array = this.factory.Invoke();
                     }
 
@@ -444,7 +443,7 @@ namespace FrameworkNs.LocalizationNs
                 this.factory = factory;
                 this.i18NManager = i18NManager;
                 this.array = this.factory.Invoke();
-                this.runtimeIndex = i18NManager.runtimeVersion;
+                this.runtimeVersion = i18NManager.runtimeVersion;
             }
         }
         private class I18nTextDict<TKey> : II18nTextDict<TKey>
@@ -452,14 +451,14 @@ namespace FrameworkNs.LocalizationNs
             private readonly Func<Dictionary<TKey, string>> factory;
             private readonly I18nManager i18NManager;
 
-            private ulong runtimeIndex;
+            private ulong runtimeVersion;
             public string this[TKey key]
             {
                 get
                 {
-                    if (this.runtimeIndex != this.i18NManager.runtimeVersion)
+                    if (this.runtimeVersion != this.i18NManager.runtimeVersion)
                     {
-                        this.runtimeIndex = this.i18NManager.runtimeVersion;
+                        this.runtimeVersion = this.i18NManager.runtimeVersion;
                         this.dict = this.factory.Invoke();
                     }
 
@@ -471,9 +470,9 @@ namespace FrameworkNs.LocalizationNs
             {
                 get
                 {
-                    if (this.runtimeIndex != this.i18NManager.runtimeVersion)
+                    if (this.runtimeVersion != this.i18NManager.runtimeVersion)
                     {
-                        this.runtimeIndex = this.i18NManager.runtimeVersion;
+                        this.runtimeVersion = this.i18NManager.runtimeVersion;
                         this.dict = this.factory.Invoke();
                     }
 
@@ -488,7 +487,7 @@ namespace FrameworkNs.LocalizationNs
                 this.factory = factory;
                 this.i18NManager = i18NManager;
                 this.dict = this.factory.Invoke();
-                this.runtimeIndex = i18NManager.runtimeVersion;
+                this.runtimeVersion = i18NManager.runtimeVersion;
             }
         }
 
@@ -514,14 +513,14 @@ namespace FrameworkNs.LocalizationNs
             return defaultIsRTL;
         }
 
-        public bool TryParseInt(string str, out int num)
+        public bool TryParseInt(string text, out int value)
         {
             var l10n = this.l10n ?? this.localizationFactory.Fallback;
-            if(l10n != null && l10n.TryParseInt(str, out num))
+            if(l10n != null && l10n.TryParseInt(text, out value))
             {
                 return true;
             }
-            num = 0;
+            value = 0;
             return false;
         }
 
